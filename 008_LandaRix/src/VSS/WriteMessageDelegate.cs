@@ -1,0 +1,4 @@
+namespace LandaRix.VSS
+{
+    public delegate void WriteMessageDelegate(string msg);
+}
