@@ -4,8 +4,6 @@ using Ionic.Zlib;
 
 namespace BackupLibrary2
 {
-    public delegate void DataCompressionEventHandler(object sender, DataCompressEventArgs e);
-
     /// <summary>
     /// Packs files into one ZIP stream, reports per-chunk progress through dataCompressEvent, and
     /// can be stopped between chunks through Abort.

@@ -5,17 +5,6 @@ using System.IO;
 
 namespace BackupLibrary2
 {
-    public delegate void BackupProgressEventHandler(object sender, BackupProgressEventArgs e);
-
-    public enum BackupType
-    {
-        Full,
-        Incremental,
-        Differential,
-        Mirror,
-        MirrorDelete
-    }
-
     /// <summary>
     /// Front end for one backup job: builds the operator that fits the backup type, writes the
     /// header and footer to the log, and forwards the operator's events.

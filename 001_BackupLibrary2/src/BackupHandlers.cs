@@ -30,13 +30,6 @@ namespace BackupLibrary2
     public delegate void DataBackupEventHandler(object sender, EventArgs e);
 
     /// <summary>
-    /// Handles the compress events
-    /// </summary>
-    /// <param name="sender">The sender of the event.</param>
-    /// <param name="e">The arguments to the event.</param>
-    public delegate void DataCompressionEventHandler(object sender, EventArgs e);
-
-    /// <summary>
     /// The handler for the copy error fo backup.
     /// </summary>
     /// <param name="sender">The sender of the event.</param>

@@ -8,7 +8,9 @@ namespace BackupLibrary2
         Incremental,
         Differential,
         Mirror,
-        MirrorDelete
+        MirrorDelete,
+        CloudFull,
+        CloudIncremental
     }
 
     public enum BackupOptions

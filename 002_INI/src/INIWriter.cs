@@ -21,7 +21,7 @@ namespace INI
             varList = new VariableList();
         }
 
-        public bool AddStringVar(string name,string value,string comment)
+        public bool AddStringVar(string name,string value,string comment = "")
         {
             Variable i = new StringVar(name);
             bool added = i.Add(value);
@@ -32,7 +32,7 @@ namespace INI
             return added;
         }
 
-        public bool AddStringArrayVar(string name,string[] value,string comment)
+        public bool AddStringArrayVar(string name,string[] value,string comment = "")
         {
             Variable i = new StringArrayVar(name);
             bool added = i.Add(value);
@@ -41,7 +41,7 @@ namespace INI
             return added;
         }
 
-        public bool AddBoolVar(string name, bool value,string comment)
+        public bool AddBoolVar(string name, bool value,string comment = "")
         {
             Variable i = new BoolVar(name);
             bool added = i.Add(value);
@@ -49,7 +49,7 @@ namespace INI
             varList.Add(i);
             return added;
         }
-        public bool AddList(string name,List<string> inList,string comment)
+        public bool AddList(string name,List<string> inList,string comment = "")
         {
             Variable i = new ListVar(name);
             bool added = i.Add(inList);

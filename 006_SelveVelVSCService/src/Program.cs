@@ -17,7 +17,7 @@ namespace SelveVelVSCService
             {
                 INIReader intif = new INIReader(Application.StartupPath + @"\KeyFolders.ini");
                 intif.ReadFile();
-                string settingDir = intif.GetVar("SettingDir");
+                string settingDir = (string)intif.GetVar("SettingDir");
                 // A missing SettingDir key makes this a relative logs folder.
                 string logDir = settingDir + @"\logs";
                 intif = null;

@@ -1,6 +1,6 @@
 namespace LandaRix
 {
-    using BackupLibrary;
+    using BackupLibrary2;
     using System;
     using System.Linq;
     using Microsoft.Win32;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using INI;
@@ -37,12 +38,12 @@ namespace LandaRix.BackupService
       INIReader reader = new INIReader(ms);
       reader.ReadFile();
 
-      int.TryParse(reader.GetVar("numberOfBackups"), out int backupNum);
+      int.TryParse((string)reader.GetVar("numberOfBackups"), out int backupNum);
       NumberOfBackups = backupNum;
-      bool.TryParse(reader.GetVar("threadAborted"), out bool t);
+      bool.TryParse(Convert.ToString(reader.GetVar("threadAborted")), out bool t);
       ThreadAborted = t;
-      CurrentBackupID = reader.GetVar("currentBackupID");
-      bool.TryParse(reader.GetVar("Running"), out bool r);
+      CurrentBackupID = (string)reader.GetVar("currentBackupID");
+      bool.TryParse(Convert.ToString(reader.GetVar("Running")), out bool r);
       Running = r;
 
 

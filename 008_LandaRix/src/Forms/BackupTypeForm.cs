@@ -99,7 +99,7 @@ namespace LandaRix.Forms
         {
             if (cboxMirrorDelete.Checked)
             {
-                this.type = BackupLibrary2.BackupType.MirrorWithDeletion;
+                this.type = BackupLibrary2.BackupType.MirrorDelete;
                 cboxFull.Checked = false;
                 cboxincremental.Checked = false;
                 cboxDifferential.Checked = false;
