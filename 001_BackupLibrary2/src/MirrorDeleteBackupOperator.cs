@@ -144,15 +144,16 @@ namespace BackupLibrary2
             {
                 // Maps each source directory to its destination counterpart by plain text
                 // replacement. Every occurrence of the source text is replaced, not just the
-                // leading prefix.
-                tmp = str.Replace(source, destination);
+                // leading prefix. The long path prefix that GetDirs puts on subfolders is dropped
+                // first, so the result compares with the listing of the destination below.
+                tmp = str.Replace(@"\\?\", "").Replace(source, destination);
                 allDesinationDirs.Add(tmp);
             }
 
             // Only the top level of the destination is checked here. Directories not matched to a
             // source directory or ignore entry are moved whole, and everything else has its
             // top-level files checked below.
-            string[] allDestinationDirectories = Directory.GetDirectories(destination);
+            string[] allDestinationDirectories = Alphaleonis.Win32.Filesystem.Directory.GetDirectories(destination);
 
             foreach (string path in allDestinationDirectories)
             {

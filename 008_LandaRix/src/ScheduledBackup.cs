@@ -703,8 +703,9 @@ namespace LandaRix
                 backup.CompleteBackup(backupInfoFolder + @"\" + backupName + "-errorLog.log", backupInfoFolder, logWriter);
                 if(ignoreDirs != null) ignoreDirs.Remove(backupInfoFolder);
                 SaveSettings();
-                // An empty result stays listed in the history, but its files are removed.
-                if (tempBackup.BackupSize == 0) tempBackup.DeleteBackup(false);
+                // An empty result stays listed in the history, but its files are removed. A
+                // mirror's destination is the live copy, so it is kept.
+                if (tempBackup.BackupSize == 0 && backup.Type != BackupType.Mirror && backup.Type != BackupType.MirrorDelete) tempBackup.DeleteBackup(false);
             }
         }
         #endregion
