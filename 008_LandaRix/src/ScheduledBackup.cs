@@ -862,12 +862,12 @@ namespace LandaRix
                             }
                             else
                             {
-                                // Month rolls 12 to 1 here while year is left unchanged, so a
-                                // rollover from December looks up January of the same year.
+                                // Month rolls 12 to 1 here and the year moves on with it.
                                 month++;
                                 while (month > 12)
                                 {
                                     month -= 12;
+                                    year++;
                                 }
                                 nextBackup = GetNextMonthDay(year, month, week);
                             }
@@ -903,6 +903,7 @@ namespace LandaRix
                                 while (month > 12)
                                 {
                                     month -= 12;
+                                    year++;
                                 }
                                 nextBackup = GetNextMonthDay(year, month, week);
                             }
@@ -931,12 +932,11 @@ namespace LandaRix
                             while (month > 12)
                             {
                                 month -= 12;
+                                year++;
                             }
                             maxDays = DateTime.DaysInMonth(year, month);
                             if (dayOfMonth > maxDays) numDays = maxDays;
                             else numDays = dayOfMonth;
-                            // The year is not advanced when month wraps from 12 to 1, same as the
-                            // week-based branch above.
                             backtimeString = year + "-" + month.ToString("00") + "-" + numDays.ToString("00") + " " + time;
                             nextBackup = DateTime.ParseExact(backtimeString, "yyyy-MM-dd HH:mm:ss", null);
                         }
@@ -956,6 +956,7 @@ namespace LandaRix
                                 while (month > 12)
                                 {
                                     month -= 12;
+                                    year++;
                                 }
                                 maxDays = DateTime.DaysInMonth(year, month);
                                 if (dayOfMonth > maxDays) numDays = maxDays;
