@@ -241,9 +241,9 @@ namespace LandaRix
         /// </summary>
         public Application_Settings(string setFile, string inSettingsDir, string inTempDir)
         {
-            // ToLower is applied only to this existence check. The reader below opens the path
-            // exactly as it was passed in.
-            if (File.Exists(setFile.ToLower())) //and load them from the keys
+            // The path is checked as given, the way the reader below opens it; file names are
+            // case-sensitive on some systems.
+            if (File.Exists(setFile)) //and load them from the keys
             {
                 INI.INIReader settings = new INI.INIReader(setFile);
                 settings.ReadFile();
