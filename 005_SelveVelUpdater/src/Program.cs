@@ -192,7 +192,7 @@ namespace SelveVelUpdater
 
             ServiceController ctl = new ServiceController("CyneVio");
 
-            ServiceController ctl2 = new ServiceController("BelveMexVSC");
+            ServiceController ctl2 = new ServiceController("SelveVelVSCService");
 
 
             try { ctl.Start(); } catch (Exception) { } 
@@ -223,7 +223,7 @@ namespace SelveVelUpdater
             Process[] P = null;
             ServiceController ctl = new ServiceController("CyneVio");
 
-            ServiceController ctl2 = new ServiceController("BelveMexVSC");
+            ServiceController ctl2 = new ServiceController("SelveVelVSCService");
 
             try
             {

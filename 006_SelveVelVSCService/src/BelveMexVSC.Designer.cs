@@ -34,7 +34,7 @@ namespace SelveVelVSCService
             // 
             // BelveMexVSC
             // 
-            this.ServiceName = "BelveMexVSC";
+            this.ServiceName = "SelveVelVSCService";
         }
         #endregion
 

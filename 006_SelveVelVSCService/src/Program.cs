@@ -13,9 +13,9 @@ namespace SelveVelVSCService
         {
             // Without KeyFolders.ini beside the executable, Main returns and no service is ever
             // run.
-            if (File.Exists(Application.StartupPath + @"\KeyFolders.ini"))
+            if (File.Exists(Path.GetDirectoryName(typeof(Program).Assembly.Location) + @"\KeyFolders.ini"))
             {
-                INIReader intif = new INIReader(Application.StartupPath + @"\KeyFolders.ini");
+                INIReader intif = new INIReader(Path.GetDirectoryName(typeof(Program).Assembly.Location) + @"\KeyFolders.ini");
                 intif.ReadFile();
                 string settingDir = (string)intif.GetVar("SettingDir");
                 // A missing SettingDir key makes this a relative logs folder.

@@ -105,7 +105,7 @@ namespace CyneVio
 		}
 
 		/// <summary>
-		/// Order matters: the server is stopped before the processor it uses is disposed, and the
+		/// Order matters: the server is stopped, which disposes the processor it uses, and the
 		/// log closes last.
 		/// </summary>
 		protected override void OnStop()
@@ -114,7 +114,6 @@ namespace CyneVio
 			server.Stop();
 
 			// The application is exiting, send a message to the log.
-			backProcessor.Dispose();
 			backProcessor = null;
 			writer.WriteLine(DateTime.Now.ToString("* HH:mm:ss - ") + "DORVEDEX Backup service has closed.");
 			writer.Close();

@@ -100,14 +100,14 @@ namespace LandaRix
         public string SettingsDir { get { return settingsDir; } set { settingsDir = value; } }
         public string TempDir { get { return tempDir; } set { tempDir = value; } }
         /// <summary>
-        /// This getter refreshes the service query before returning the stored flag, so reading it
-        /// enumerates the system services each time.
+        /// This getter refreshes the stored flags from the service query before returning, so
+        /// reading it enumerates the system services each time.
         /// </summary>
-        public bool VSCService { get { GetServiceStatus(); return useVSCService; } }
+        public bool VSCService { get { UpdateServiceStatus(); return useVSCService; } }
         /// <summary>
         /// This getter also queries the installed services on every read.
         /// </summary>
-        public bool Service { get { GetServiceStatus(); return useService; } }
+        public bool Service { get { UpdateServiceStatus(); return useService; } }
         //email
         public string EmailSendersName { get { return emailSendersName; } set { emailSendersName = value; } }
         public string UpdateEmailAddress { get { return updateEmailAddress; } set { updateEmailAddress = value; } }

@@ -229,7 +229,7 @@ namespace LandaRix
             if (backupQueue == null)
                 backupQueue = new ConcurrentQueue<ScheduledBackup>();
             if (currentStatus == null)
-                currentStatus = new ConcurrentStack<BackupService.Server_Status>();
+                currentStatus = new ConcurrentStack<BackupService.Server_Status>(new[] { new BackupService.Server_Status() });
 
             // Every worker shares this one queue and status stack, so items already queued survive
             // a restart and the status stays continuous.
@@ -379,9 +379,6 @@ namespace LandaRix
                     lock (currentStatus)
                     {
                         BackupService.Server_Status temp;
-                        // If no status has been pushed yet, temp is null and the assignment
-                        // throws; the empty catch then swallows it after the enqueue has already
-                        // happened.
                         currentStatus.TryPop(out temp);
                         temp.NumberOfBackups = backupQueue.Count;
                         currentStatus.Push(temp);
@@ -635,7 +632,6 @@ namespace LandaRix
         {
             lock (currentStatus)
             {
-                // Skips the update while the worker has not yet created a status entry.
                 if (currentStatus.Count > 0)
                 {
                     BackupService.Server_Status current;
@@ -676,8 +672,7 @@ namespace LandaRix
             BackupService.Server_Status next, Copy;
             lock (currentStatus)
             {
-                // Requires a status entry to exist; on an empty stack next is null when it is
-                // copied.
+                // StartThread puts the first status entry on the stack.
                 currentStatus.TryPop(out next);
                 // A copy is returned so the caller cannot change the shared status object without
                 // the lock.
@@ -734,8 +729,7 @@ namespace LandaRix
                         lock (currentStatus)
                         {
                             currentStatus.TryPop(out temp);
-                            // The stack starts empty, so the first run of the worker creates the
-                            // status entry that the other methods pop and push.
+                            // Covers a stack emptied by another reader.
                             if (temp == null)
                                 temp = new BackupService.Server_Status();
                             temp.CurrentBackupID = backup.BackupID;

@@ -54,10 +54,14 @@ namespace System.ServiceProcess
                 throw new InvalidOperationException("Cannot open " + ServiceName + " service on computer '.'.");
             if (ProcessId() > 0)
                 throw new InvalidOperationException("An instance of the service is already running.");
+            // A lock file left by a service that was ended before it could remove it.
+            File.Delete(LockFile(ServiceName));
             var startInfo = new ProcessStartInfo("mono-service",
                 "-l:\"" + LockFile(ServiceName) + "\" -d:\"" + dir + "\" \"" + exe + "\"");
             startInfo.UseShellExecute = false;
             Process.Start(startInfo).WaitForExit();
+            for (int i = 0; i < 100 && ProcessId() <= 0; i++)
+                Thread.Sleep(100);
         }
 
         public void Stop()

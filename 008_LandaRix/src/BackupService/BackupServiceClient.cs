@@ -137,6 +137,7 @@ namespace LandaRix.BackupService
 
         SendToServer(msg1, encoder, clientStream);
 
+        GetResponse(clientStream);
       }
         public void AddBackup(ScheduledBackup backup)
         {
@@ -164,6 +165,7 @@ namespace LandaRix.BackupService
 
 
 
+            GetResponse(clientStream);
         }
 
       public void UpdateBackup(ScheduledBackup backup)
@@ -192,6 +194,7 @@ namespace LandaRix.BackupService
         WriteMessage("To Server: " + msg1);
 
 
+        GetResponse(clientStream);
       }
         public void RemoveBackup(string backupID)
         {
@@ -212,6 +215,7 @@ namespace LandaRix.BackupService
 
 
 
+            GetResponse(clientStream);
         }
 
       public ScheduledBackup GetBackupAt(int index)
@@ -324,6 +328,7 @@ namespace LandaRix.BackupService
 
 
 
+        GetResponse(clientStream);
       }
 
       public void RunAllBackups()
@@ -336,6 +341,7 @@ namespace LandaRix.BackupService
 
 
 
+        GetResponse(clientStream);
       }
 
       public void ComputeNextBackup()
@@ -348,6 +354,7 @@ namespace LandaRix.BackupService
 
 
 
+        GetResponse(clientStream);
       }
 
         public void RefreshBackups(Application_Settings newSettings)
@@ -368,6 +375,7 @@ namespace LandaRix.BackupService
 
 
 
+            GetResponse(clientStream);
         }
 
       public void SaveSettings()
@@ -381,6 +389,7 @@ namespace LandaRix.BackupService
 
 
 
+        GetResponse(clientStream);
       }
 
       public void PauseBackups()

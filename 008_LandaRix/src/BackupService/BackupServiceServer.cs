@@ -243,6 +243,7 @@ namespace LandaRix.BackupService
 							case "restart thread":
 								backProcess.RestartThread();
 								WriteMessage("backup thread has been restarted");
+								SendToClient("Done.", encoder, clientStream);
 								break;
 
 							default:
@@ -263,6 +264,7 @@ namespace LandaRix.BackupService
 								backup = new ScheduledBackup(backupData, ignoreEvents, backProcess.Settings);
 								backProcess.AddBackup(backup);
 								WriteMessage("Server: Backup has been added.");
+								SendToClient("Done.", encoder, clientStream);
 								break;
 
 							case "update backup":
@@ -279,6 +281,7 @@ namespace LandaRix.BackupService
 
 						  backProcess.UpdateBackup(backup);
 						  WriteMessage("Server: Backups has been updated.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 							case "remove backup":
@@ -289,6 +292,7 @@ namespace LandaRix.BackupService
 						  WriteMessage("Client to Server: " + response);
 						  backProcess.RemoveBackup(response);
 						  WriteMessage("Server: Backup has been removed.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 							case "get backup at":
@@ -344,18 +348,21 @@ namespace LandaRix.BackupService
 						  backProcess.RunBackup(response);
 
 						  WriteMessage("The backup with backupID: " + response + "has been added to run list.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 
 							case "run all backups":
 						  backProcess.RunAllBackups();
 						  WriteMessage("All backups were added to the run list.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 
 							case "compute next backup":
 						  backProcess.ComputeNextBackup();
 						  WriteMessage("Next backups have been computed.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 							case "refresh backups":
@@ -366,11 +373,13 @@ namespace LandaRix.BackupService
 
 						  backProcess.RefreshBackups(new Application_Settings(response, "", ""));
 						  WriteMessage("Backups have been refreshed with updated settings.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 							case "save settings":
 						  backProcess.SaveSettings();
 						  WriteMessage("All backups were added to the run list.");
+						  SendToClient("Done.", encoder, clientStream);
 						  break;
 
 							case "pause backups":

@@ -17,9 +17,9 @@ namespace LandaRix.BackupService
     }
 
     private bool running = false;
-    private List<string> logMessages;
-    private List<string> errorMessages;
-    private List<string> backupProgress;
+    private List<string> logMessages = new List<string>();
+    private List<string> errorMessages = new List<string>();
+    private List<string> backupProgress = new List<string>();
 
     public Server_Status()
     {
