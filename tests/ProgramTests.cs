@@ -39,28 +39,30 @@ namespace Tests
         {
             string drive = Fixture.NewDrive();
             Application_Settings settings = Fixture.Settings(drive);
-            AppSettingsForm form = new AppSettingsForm(settings);
-            Assert.Equal(drive + @"\settings", Find<TextBox>(form, "txtSettingsDir").Text);
-            Assert.Equal(drive + @"\temp", Find<TextBox>(form, "txtTempDir").Text);
-            Assert.Equal(drive + @"\settings\logs", Find<TextBox>(form, "txtLogDIr").Text);
-            Assert.Equal((int)DetailLevel.All, Find<TrackBar>(form, "tbLogDetail").Value);
-            Assert.True(Find<CheckBox>(form, "cboxCheckUpdates").Checked);
-            Assert.Equal("Admin", Find<TextBox>(form, "txtProtectUser").Text);
+            using (AppSettingsForm form = new AppSettingsForm(settings))
+            {
+                Assert.Equal(drive + @"\settings", Find<TextBox>(form, "txtSettingsDir").Text);
+                Assert.Equal(drive + @"\temp", Find<TextBox>(form, "txtTempDir").Text);
+                Assert.Equal(drive + @"\settings\logs", Find<TextBox>(form, "txtLogDIr").Text);
+                Assert.Equal((int)DetailLevel.All, Find<TrackBar>(form, "tbLogDetail").Value);
+                Assert.True(Find<CheckBox>(form, "cboxCheckUpdates").Checked);
+                Assert.Equal("Admin", Find<TextBox>(form, "txtProtectUser").Text);
 
-            Find<CheckBox>(form, "cboxCheckUpdates").Checked = false;
-            Find<TextBox>(form, "txtSMTPServer").Text = "mail.example";
-            Find<TextBox>(form, "txtSMTPPort").Text = "2525";
-            Find<CheckBox>(form, "cboxPreventSleep").Checked = false;
-            Click(form, "btnOK_Click");
-            Assert.Equal(DialogResult.OK, form.DialogResult);
-            settings.SaveSettings(SettingsFile(drive));
+                Find<CheckBox>(form, "cboxCheckUpdates").Checked = false;
+                Find<TextBox>(form, "txtSMTPServer").Text = "mail.example";
+                Find<TextBox>(form, "txtSMTPPort").Text = "2525";
+                Find<CheckBox>(form, "cboxPreventSleep").Checked = false;
+                Click(form, "btnOK_Click");
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                settings.SaveSettings(SettingsFile(drive));
 
-            Application_Settings read = new Application_Settings(SettingsFile(drive), "unused", "unused");
-            Assert.False(read.CheckUpdates);
-            Assert.Equal("mail.example", read.SMTPServer);
-            Assert.Equal(2525, read.SMTPPort);
-            Assert.False(read.PreventSleep);
-            Assert.Equal(drive + @"\settings", read.SettingsDir);
+                Application_Settings read = new Application_Settings(SettingsFile(drive), "unused", "unused");
+                Assert.False(read.CheckUpdates);
+                Assert.Equal("mail.example", read.SMTPServer);
+                Assert.Equal(2525, read.SMTPPort);
+                Assert.False(read.PreventSleep);
+                Assert.Equal(drive + @"\settings", read.SettingsDir);
+            }
         }
 
         [Fact]
@@ -68,26 +70,28 @@ namespace Tests
         {
             string drive = Fixture.NewDrive();
             Application_Settings settings = Fixture.Settings(drive);
-            AppSettingsForm form = new AppSettingsForm(settings);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (s, e) =>
+            using (AppSettingsForm form = new AppSettingsForm(settings))
             {
-                NetServerSettingsForm dialog = Application.OpenForms.OfType<NetServerSettingsForm>().FirstOrDefault();
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                Find<ComboBox>(dialog, "cboxServerType").SelectedIndex = 2;
-                Find<TextBox>(dialog, "txtFTPServerAddress").Text = "backup.example";
-                Find<TextBox>(dialog, "txtFTPServerPort").Text = "2121";
-                Find<TextBox>(dialog, "txtServerUser").Text = "bob";
-                Find<Button>(dialog, "btnOK").PerformClick();
-            };
-            timer.Start();
-            Click(form, "btnNetSettings_Click");
-            Assert.Equal(ServerType.BackupServer, settings.ServerTypeUsed);
-            Assert.Equal("backup.example", settings.FTPServerAddress);
-            Assert.Equal(2121, settings.FTPPort);
-            Assert.Equal("bob", settings.FTPUser);
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    NetServerSettingsForm dialog = Application.OpenForms.OfType<NetServerSettingsForm>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    Find<ComboBox>(dialog, "cboxServerType").SelectedIndex = 2;
+                    Find<TextBox>(dialog, "txtFTPServerAddress").Text = "backup.example";
+                    Find<TextBox>(dialog, "txtFTPServerPort").Text = "2121";
+                    Find<TextBox>(dialog, "txtServerUser").Text = "bob";
+                    Find<Button>(dialog, "btnOK").PerformClick();
+                };
+                timer.Start();
+                Click(form, "btnNetSettings_Click");
+                Assert.Equal(ServerType.BackupServer, settings.ServerTypeUsed);
+                Assert.Equal("backup.example", settings.FTPServerAddress);
+                Assert.Equal(2121, settings.FTPPort);
+                Assert.Equal("bob", settings.FTPUser);
+            }
         }
 
         [Fact]
@@ -95,32 +99,34 @@ namespace Tests
         {
             string drive = Fixture.NewDrive();
             Application_Settings settings = Fixture.Settings(drive);
-            AppSettingsForm form = new AppSettingsForm(settings);
-            foreach (string mail in new[] { "a@example", "b@example" })
+            using (AppSettingsForm form = new AppSettingsForm(settings))
             {
-                Find<TextBox>(form, "txtNewMailRecipient").Text = mail;
-                Click(form, "btnAddEmailRecipient_Click");
-            }
-            Find<ListBox>(form, "lstEmailRecipients").SelectedIndex = 0;
-            Click(form, "btnRemoveEmailRecipient_Click");
-            foreach (string user in new[] { "ann", "ben" })
-            {
-                Find<TextBox>(form, "txtRemoteUserName").Text = user;
-                Find<TextBox>(form, "txtRemotePassword").Text = user + "-pw";
-                Find<TextBox>(form, "txtRemoteComment").Text = "user " + user;
-                Click(form, "btnAddRemoteUser_Click");
-            }
-            Find<ListBox>(form, "lstRemoteUsers").SelectedIndex = 1;
-            Click(form, "btnRemoveRemoteUser_Click");
-            settings.SaveSettings(SettingsFile(drive));
+                foreach (string mail in new[] { "a@example", "b@example" })
+                {
+                    Find<TextBox>(form, "txtNewMailRecipient").Text = mail;
+                    Click(form, "btnAddEmailRecipient_Click");
+                }
+                Find<ListBox>(form, "lstEmailRecipients").SelectedIndex = 0;
+                Click(form, "btnRemoveEmailRecipient_Click");
+                foreach (string user in new[] { "ann", "ben" })
+                {
+                    Find<TextBox>(form, "txtRemoteUserName").Text = user;
+                    Find<TextBox>(form, "txtRemotePassword").Text = user + "-pw";
+                    Find<TextBox>(form, "txtRemoteComment").Text = "user " + user;
+                    Click(form, "btnAddRemoteUser_Click");
+                }
+                Find<ListBox>(form, "lstRemoteUsers").SelectedIndex = 1;
+                Click(form, "btnRemoveRemoteUser_Click");
+                settings.SaveSettings(SettingsFile(drive));
 
-            Application_Settings read = new Application_Settings(SettingsFile(drive), "unused", "unused");
-            Assert.Equal(new[] { "b@example" }, read.EmailRecipients);
-            RemoteUser ann = Assert.Single(read.RemoteUsers);
-            Assert.Equal("ann", ann.UserName);
-            Assert.Equal("user ann", ann.Comment);
-            Assert.True(ann.VerifyPassword("ann-pw"));
-            Assert.False(ann.VerifyPassword("ben-pw"));
+                Application_Settings read = new Application_Settings(SettingsFile(drive), "unused", "unused");
+                Assert.Equal(new[] { "b@example" }, read.EmailRecipients);
+                RemoteUser ann = Assert.Single(read.RemoteUsers);
+                Assert.Equal("ann", ann.UserName);
+                Assert.Equal("user ann", ann.Comment);
+                Assert.True(ann.VerifyPassword("ann-pw"));
+                Assert.False(ann.VerifyPassword("ben-pw"));
+            }
         }
 
         private static ScheduledBackup WaitForRun(BackupHandler handler, string id)

@@ -205,7 +205,7 @@ namespace SelveVelUpdater
 
             startInfo.WorkingDirectory = Application.StartupPath;
 
-            startInfo.FileName = appDir + "\\SelveVel.exe";
+            startInfo.FileName = Path.Combine(appDir, "SelveVel.exe");
             proc.StartInfo = startInfo;
 
             proc.Start();
@@ -230,7 +230,7 @@ namespace SelveVelUpdater
                 P = Process.GetProcessesByName("SelveVel");
                 foreach (Process pr in P)
                 {
-                    pr.Close();
+                    pr.Kill();
                 }
                 returnCode = true;
 

@@ -60,7 +60,8 @@ namespace System.ServiceProcess
                 "-l:\"" + LockFile(ServiceName) + "\" -d:\"" + dir + "\" \"" + exe + "\"");
             startInfo.UseShellExecute = false;
             Process.Start(startInfo).WaitForExit();
-            for (int i = 0; i < 100 && ProcessId() <= 0; i++)
+            // Returns once the service serves: both services open a listening socket on start.
+            for (int i = 0; i < 150 && !Listening(ProcessId()); i++)
                 Thread.Sleep(100);
         }
 
@@ -87,6 +88,32 @@ namespace System.ServiceProcess
             {
             }
             return 0;
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>Whether the process holds a listening TCP socket.</summary>
+        private static bool Listening(int pid)
+        {
+            if (pid <= 0)
+                return false;
+            var sockets = new HashSet<string>();
+            byte[] buffer = new byte[256];
+            foreach (string fd in Directory.GetFiles("/proc/" + pid + "/fd"))
+            {
+                int length = readlink(fd, buffer, buffer.Length);
+                if (length > 0)
+                    sockets.Add(System.Text.Encoding.ASCII.GetString(buffer, 0, length));
+            }
+            foreach (string table in new[] { "/proc/net/tcp", "/proc/net/tcp6" })
+                foreach (string line in File.ReadAllLines(table))
+                {
+                    string[] columns = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (columns.Length > 9 && columns[3] == "0A" && sockets.Contains("socket:[" + columns[9] + "]"))
+                        return true;
+                }
+            return false;
         }
 
         private static bool Alive(int pid)
