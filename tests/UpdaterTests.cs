@@ -78,7 +78,7 @@ namespace Tests
 
         private string UpdateLog()
         {
-            return File.ReadAllText(Directory.GetFiles(appDir + @"\updateLogs").Single());
+            return File.ReadAllText(Directory.GetFiles(appDir + @"\updateLogs").OrderBy(File.GetLastWriteTime).Last());
         }
 
         private static bool Running(string service)

@@ -709,7 +709,7 @@ namespace LandaRix
         /// </summary>
         public void DoWork()
         {
-            // Busy loop: with an empty queue it spins without sleeping, and it only stops when the
+            // With an empty queue it waits a little before looking again; it only stops when the
             // thread is aborted.
             while (true) // Thread Until Aborted
             {
@@ -752,6 +752,8 @@ namespace LandaRix
                         }
                     }
                 }
+                else
+                    Thread.Sleep(100);
             }
         }
     }
