@@ -3,9 +3,10 @@
 # Ends with the line "N passed, N failed".
 set -o pipefail
 cd "$(dirname "$0")"
-dotnet build BackupSuite.slnx -nologo -v q || exit 1
+dotnet build BackupSuite.slnx -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 export MONO_IOMAP=all
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="${packages%/}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono --debug "$runner" bin/Tests.dll -parallel none -noshadow -verbose "$@" | tee bin/test-output.txt
 status=$?
 summary=$(grep -E "Total: [0-9]+" bin/test-output.txt | tail -1)
