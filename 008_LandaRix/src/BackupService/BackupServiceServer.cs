@@ -101,6 +101,7 @@ namespace LandaRix.BackupService
 		public void Stop()
 		{
 
+			tcpListener.Stop(); // releases the port and wakes the thread from waiting for a client
 			listenThread.Abort();
 			WriteMessage("Server has stopped.");
 

@@ -71,6 +71,7 @@ namespace LandaRix.VSS
         /// </summary>
         public void Stop()
         {
+            tcpListener.Stop(); // releases the port and wakes the thread from waiting for a client
             listenThread.Abort();
             WriteMessage("Server has stopped.");
         }
