@@ -31,7 +31,14 @@ namespace Tests
         public void Dispose()
         {
             foreach (int pid in SelveVelProcesses())
-                System.Diagnostics.Process.GetProcessById(pid).Kill();
+                try
+                {
+                    System.Diagnostics.Process.GetProcessById(pid).Kill();
+                }
+                catch (Exception)
+                {
+                    // It ended on its own meanwhile.
+                }
             foreach (ServiceController service in ServiceController.GetServices())
                 if (service.ServiceName == Global_Vars.SERVICE || service.ServiceName == Global_Vars.VSCSERVICE)
                     service.Stop();
