@@ -19,7 +19,6 @@ namespace NotificationTools
         private readonly PictureBox picture = new PictureBox { Dock = DockStyle.Left, Width = 64, SizeMode = PictureBoxSizeMode.Zoom };
         private readonly Timer lifeTimer = new Timer();
         private string closeReason = "UserCanceled";
-        private FormAnimator animator;
 
         public Image Picture
         {
@@ -49,7 +48,7 @@ namespace NotificationTools
                 closeReason = "TimedOut";
                 Close();
             };
-            animator = new FormAnimator(this, animation, direction, 400);
+            new FormAnimator(this, animation, direction, 400);
         }
 
         protected override void OnLoad(EventArgs e)

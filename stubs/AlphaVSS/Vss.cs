@@ -11,27 +11,17 @@ namespace Alphaleonis.Win32.Vss
     public enum VssVolumeSnapshotAttributes
     {
         Persistent = 0x01,
-        NoAutoRecovery = 0x02,
-        ClientAccessible = 0x04,
         NoAutoRelease = 0x08
     }
 
     public enum VssBackupType
     {
-        Full = 1,
-        Incremental = 2,
-        Differential = 3,
-        Log = 4,
         Copy = 5
     }
 
     public class VssSnapshotProperties
     {
         public Guid SnapshotId { get; internal set; }
-
-        public Guid SnapshotSetId { get; internal set; }
-
-        public string OriginalVolumeName { get; internal set; }
 
         public string SnapshotDeviceObject { get; internal set; }
     }
@@ -41,7 +31,7 @@ namespace Alphaleonis.Win32.Vss
         IVssBackupComponents CreateVssBackupComponents();
     }
 
-    public interface IVssBackupComponents : IDisposable
+    public interface IVssBackupComponents
     {
         void InitializeForBackup(string bwcmXml);
         void GatherWriterMetadata();
@@ -101,8 +91,6 @@ namespace Alphaleonis.Win32.Vss
             var snap = new VssSnapshotProperties
             {
                 SnapshotId = Guid.NewGuid(),
-                SnapshotSetId = snapshotSetId,
-                OriginalVolumeName = volumeName,
                 SnapshotDeviceObject = volumeName
             };
             pending.Add(snap);
@@ -136,7 +124,5 @@ namespace Alphaleonis.Win32.Vss
             lock (VssImplementation.Snapshots)
                 VssImplementation.Snapshots.RemoveAll(s => s.SnapshotId == snapshotId);
         }
-
-        public void Dispose() { }
     }
 }

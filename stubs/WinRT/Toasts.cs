@@ -28,11 +28,6 @@ namespace Windows.Data.Xml.Dom
         {
             return new XmlNode(Document.CreateTextNode(data));
         }
-
-        public string GetXml()
-        {
-            return Document.OuterXml;
-        }
     }
 
     public class XmlNode
@@ -147,12 +142,6 @@ namespace Windows.UI.Notifications
         public event TypedEventHandler<ToastNotification, object> Activated;
         public event TypedEventHandler<ToastNotification, ToastDismissedEventArgs> Dismissed;
         public event TypedEventHandler<ToastNotification, ToastFailedEventArgs> Failed;
-
-        internal void RaiseActivated()
-        {
-            if (Activated != null)
-                Activated(this, null);
-        }
 
         internal void RaiseDismissed(ToastDismissalReason reason)
         {
