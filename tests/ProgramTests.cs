@@ -156,6 +156,7 @@ namespace Tests
             timed.Days.Add(DateTime.Today.DayOfWeek);
             handler.AddBackup(startUp);
             handler.AddBackup(timed);
+            handler.StopTimer();
             handler.Dispose();
             Assert.True(File.Exists(settingDir + @"\SelveVelbackProcessor.ini"));
 
@@ -169,6 +170,7 @@ namespace Tests
             handler.ComputeNextBackupTimes();
             ran = WaitForRun(handler, timed.BackupID);
             Assert.True(File.Exists(drive + @"\dst\timed\a.txt"));
+            handler.StopTimer();
             handler.Dispose();
 
             INIReader zbi = new INIReader(settingDir + @"\" + timed.BackupID + ".zbi");

@@ -56,6 +56,7 @@ namespace Tests
 
             public void Dispose()
             {
+                Service.StopTimer();
                 Service.Stop();
                 Global_Vars.BACKUPPORT = backupPort;
             }
@@ -138,6 +139,14 @@ namespace Tests
                 ScheduledBackup backup = Fixture.Backup(settings, drive, BackupType.Full);
                 Assert.True(backup.VSC);
                 Assert.True(backup.PerformBackup(true));
+                // The server logs its answer after sending it.
+                for (int i = 0; i < 100; i++)
+                {
+                    lock (serverLog)
+                        if (serverLog.Exists(m => m.EndsWith("Server to client: True")))
+                            break;
+                    Thread.Sleep(100);
+                }
                 vss.Stop();
 
                 Assert.Equal("file b in sub", File.ReadAllText(drive + @"\dst\job\sub\b.txt"));

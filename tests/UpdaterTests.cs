@@ -127,9 +127,18 @@ namespace Tests
             Assert.Single(SelveVelProcesses());
             Assert.True(Running(Global_Vars.SERVICE));
 
-            // Under Mono the program's process is named after the runtime, so -c finds no
-            // "SelveVel" process to end here (README); it stops the services.
+            // Under Mono a program's process is named after the runtime; started through a copy
+            // of the runtime named SelveVel (README), it is found and ended by -c.
+            string runtime = Path.Combine(appDir, "SelveVel");
+            File.Copy(new FileInfo("/proc/self/exe").FullName, runtime);
+            System.Diagnostics.Process.Start("chmod", "+x " + runtime).WaitForExit();
+            System.Diagnostics.Process named = System.Diagnostics.Process.Start(
+                new System.Diagnostics.ProcessStartInfo(runtime, Path.Combine(appDir, "SelveVel.exe")) { UseShellExecute = false, WorkingDirectory = appDir });
+            for (int i = 0; i < 100 && SelveVelProcesses().Count < 2; i++)
+                Thread.Sleep(100);
+            Assert.Equal(2, SelveVelProcesses().Count);
             RunUpdater("-a", appDir, "-c");
+            Assert.True(named.WaitForExit(10000));
             Assert.False(Running(Global_Vars.SERVICE));
             Assert.False(Running(Global_Vars.VSCSERVICE));
             Assert.Contains("Starting closing test", UpdateLog());

@@ -186,7 +186,8 @@ namespace Windows.UI.Notifications
                 {
                     expiry.Dispose();
                     notification.RaiseDismissed(ToastDismissalReason.TimedOut);
-                }, null, left < TimeSpan.Zero ? TimeSpan.Zero : left, Timeout.InfiniteTimeSpan);
+                }, null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+                expiry.Change(left < TimeSpan.Zero ? TimeSpan.Zero : left, Timeout.InfiniteTimeSpan);
             }
         }
     }
