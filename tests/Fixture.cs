@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using BackupLibrary2;
 using LandaRix;
 
@@ -27,6 +28,13 @@ namespace Tests
             File.WriteAllText(src + @"\a.txt", "file a");
             File.WriteAllText(src + @"\sub\b.txt", "file b in sub");
             return src;
+        }
+
+        /// <summary>Polls every 100 ms, for up to 10 s, until done holds.</summary>
+        public static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(100);
         }
 
         public static Application_Settings Settings(string drive)

@@ -111,8 +111,7 @@ namespace Tests
                 ScheduledBackup backup = Fixture.Backup(server.Settings, server.Drive, BackupType.Full);
                 server.Handler.AddBackup(backup);
                 server.Handler.RunBackup(backup.BackupID);
-                for (int i = 0; i < 100 && (server.Processor.Count == 0 || server.Processor.GetBackupAt(0).PastBackups.Count == 0 || server.Processor.GetBackupAt(0).Running); i++)
-                    Thread.Sleep(100);
+                Fixture.WaitFor(() => server.Processor.Count > 0 && server.Processor.GetBackupAt(0).PastBackups.Count > 0 && !server.Processor.GetBackupAt(0).Running);
                 Assert.True(System.IO.File.Exists(server.Drive + @"\dst\job\sub\b.txt"));
                 Assert.Single(server.Handler.GetBackup(backup.BackupID).PastBackups);
             }
@@ -140,13 +139,7 @@ namespace Tests
                 Assert.True(backup.VSC);
                 Assert.True(backup.PerformBackup(true));
                 // The server logs its answer after sending it.
-                for (int i = 0; i < 100; i++)
-                {
-                    lock (serverLog)
-                        if (serverLog.Exists(m => m.EndsWith("Server to client: True")))
-                            break;
-                    Thread.Sleep(100);
-                }
+                Fixture.WaitFor(() => { lock (serverLog) return serverLog.Exists(m => m.EndsWith("Server to client: True")); });
                 vss.Stop();
 
                 Assert.Equal("file b in sub", File.ReadAllText(drive + @"\dst\job\sub\b.txt"));

@@ -93,10 +93,9 @@ namespace Tests
             return ServiceController.GetServices().Any(s => s.ServiceName == service);
         }
 
-        private void WaitForSelveVel()
+        private void WaitForSelveVel(int count = 1)
         {
-            for (int i = 0; i < 100 && SelveVelProcesses().Count == 0; i++)
-                Thread.Sleep(100);
+            Fixture.WaitFor(() => SelveVelProcesses().Count >= count);
         }
 
         [Fact]
@@ -130,12 +129,10 @@ namespace Tests
             // Under Mono a program's process is named after the runtime; started through a copy
             // of the runtime named SelveVel (README), it is found and ended by -c.
             string runtime = Path.Combine(appDir, "SelveVel");
-            File.Copy(new FileInfo("/proc/self/exe").FullName, runtime);
-            System.Diagnostics.Process.Start("chmod", "+x " + runtime).WaitForExit();
+            File.Copy("/proc/self/exe", runtime);
             System.Diagnostics.Process named = System.Diagnostics.Process.Start(
                 new System.Diagnostics.ProcessStartInfo(runtime, Path.Combine(appDir, "SelveVel.exe")) { UseShellExecute = false, WorkingDirectory = appDir });
-            for (int i = 0; i < 100 && SelveVelProcesses().Count < 2; i++)
-                Thread.Sleep(100);
+            WaitForSelveVel(2);
             Assert.Equal(2, SelveVelProcesses().Count);
             RunUpdater("-a", appDir, "-c");
             Assert.True(named.WaitForExit(10000));
