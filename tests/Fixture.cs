@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using BackupLibrary2;
+using INI;
 using LandaRix;
 
 namespace Tests
@@ -35,6 +36,23 @@ namespace Tests
         {
             for (int i = 0; i < 100 && !done(); i++)
                 Thread.Sleep(100);
+        }
+
+        /// <summary>
+        /// Settings in the SettingDir that the KeyFolders.ini beside the programs names, where the
+        /// services read, holding SelveVel's backup list as SelveVel saves it on exit. README asks
+        /// for that list before the services start: without it CyneVio ends at once.
+        /// </summary>
+        public static Application_Settings SaveSelveVelBackupList()
+        {
+            INIReader keyFolders = new INIReader(AppDomain.CurrentDomain.BaseDirectory + @"\KeyFolders.ini");
+            keyFolders.ReadFile();
+            string settingDir = (string)keyFolders.GetVar("SettingDir");
+            Application_Settings settings = new Application_Settings(settingDir + Application_Settings.APPSETTINGSFILE, settingDir, (string)keyFolders.GetVar("TempDir"));
+            BackupProcessor processor = new BackupProcessor(settings, "SelveVel");
+            processor.SaveSettings();
+            processor.Dispose();
+            return settings;
         }
 
         public static Application_Settings Settings(string drive)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.ServiceProcess;
 using System.Threading;
-using INI;
 using LandaRix;
 using LandaRix.BackupService;
 using LandaRix.VSS;
@@ -23,15 +22,9 @@ namespace Tests
 
         public ServiceProcessTests()
         {
-            INIReader keyFolders = new INIReader(AppDomain.CurrentDomain.BaseDirectory + @"\KeyFolders.ini");
-            keyFolders.ReadFile();
-            settingDir = (string)keyFolders.GetVar("SettingDir");
-            tempDir = (string)keyFolders.GetVar("TempDir");
-            // CyneVio loads the backups SelveVel saved; SelveVel saves its processor on exit.
-            Application_Settings settings = Settings();
-            BackupProcessor processor = new BackupProcessor(settings, "SelveVel");
-            processor.SaveSettings();
-            processor.Dispose();
+            Application_Settings settings = Fixture.SaveSelveVelBackupList();
+            settingDir = settings.SettingsDir;
+            tempDir = settings.TempDir;
         }
 
         public void Dispose()

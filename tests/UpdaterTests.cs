@@ -21,6 +21,8 @@ namespace Tests
 
         public UpdaterTests()
         {
+            // The services the updater starts load SelveVel's saved backup list (README).
+            Fixture.SaveSelveVelBackupList();
             // A program folder holding SelveVel.exe and what it needs, as installed.
             Directory.CreateDirectory(appDir);
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
