@@ -38,21 +38,24 @@ namespace Tests
                 Thread.Sleep(100);
         }
 
-        /// <summary>
-        /// Settings in the SettingDir that the KeyFolders.ini beside the programs names, where the
-        /// services read, holding SelveVel's backup list as SelveVel saves it on exit. README asks
-        /// for that list before the services start: without it CyneVio ends at once.
-        /// </summary>
-        public static Application_Settings SaveSelveVelBackupList()
+        /// <summary>Settings in the SettingDir that the KeyFolders.ini beside the programs names, where the services read.</summary>
+        public static Application_Settings ServiceSettings()
         {
             INIReader keyFolders = new INIReader(AppDomain.CurrentDomain.BaseDirectory + @"\KeyFolders.ini");
             keyFolders.ReadFile();
             string settingDir = (string)keyFolders.GetVar("SettingDir");
-            Application_Settings settings = new Application_Settings(settingDir + Application_Settings.APPSETTINGSFILE, settingDir, (string)keyFolders.GetVar("TempDir"));
+            return new Application_Settings(settingDir + Application_Settings.APPSETTINGSFILE, settingDir, (string)keyFolders.GetVar("TempDir"));
+        }
+
+        /// <summary>
+        /// SelveVel's backup list in the settings' folder, saved as SelveVel saves it on exit.
+        /// README asks for it before the services start: without it CyneVio ends at once.
+        /// </summary>
+        public static void SaveSelveVelBackupList(Application_Settings settings)
+        {
             BackupProcessor processor = new BackupProcessor(settings, "SelveVel");
             processor.SaveSettings();
             processor.Dispose();
-            return settings;
         }
 
         public static Application_Settings Settings(string drive)

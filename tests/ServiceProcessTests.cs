@@ -22,7 +22,8 @@ namespace Tests
 
         public ServiceProcessTests()
         {
-            Application_Settings settings = Fixture.SaveSelveVelBackupList();
+            Application_Settings settings = Fixture.ServiceSettings();
+            Fixture.SaveSelveVelBackupList(settings);
             settingDir = settings.SettingsDir;
             tempDir = settings.TempDir;
         }

@@ -43,9 +43,7 @@ namespace Tests
             public Server()
             {
                 Settings = Fixture.Settings(Drive);
-                BackupProcessor local = new BackupProcessor(Settings, "SelveVel");
-                local.SaveSettings();
-                local.Dispose();
+                Fixture.SaveSelveVelBackupList(Settings);
                 Processor = new BackupProcessor(Settings, Settings.SettingsDir, false, "SelveVel");
                 Global_Vars.BACKUPPORT = FreePort();
                 Service = new BackupServiceServer(Global_Vars.BACKUPIP, Global_Vars.BACKUPPORT, Processor);

@@ -22,7 +22,7 @@ namespace Tests
         public UpdaterTests()
         {
             // The services the updater starts load SelveVel's saved backup list (README).
-            Fixture.SaveSelveVelBackupList();
+            Fixture.SaveSelveVelBackupList(Fixture.ServiceSettings());
             // A program folder holding SelveVel.exe and what it needs, as installed.
             Directory.CreateDirectory(appDir);
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
