@@ -26,16 +26,42 @@ namespace Tests
         public void MirrorDeleteMovesFilesDeletedFromSource()
         {
             string drive = Fixture.NewDrive();
-            ScheduledBackup backup = Fixture.Backup(Fixture.Settings(drive), drive, BackupType.MirrorDelete);
+            Application_Settings settings = Fixture.Settings(drive);
+            ScheduledBackup backup = Fixture.Backup(settings, drive, BackupType.MirrorDelete);
+            Directory.CreateDirectory(backup.SourceDir + @"\sub\deep");
+            File.WriteAllText(backup.SourceDir + @"\sub\deep\c.txt", "file c");
+            File.WriteAllText(backup.SourceDir + @"\sub\deep\d.txt", "file d");
             Assert.True(backup.PerformBackup(true));
             Assert.Equal("file a", File.ReadAllText(drive + @"\dst\a.txt"));
             Assert.Equal("file b in sub", File.ReadAllText(drive + @"\dst\sub\b.txt"));
+            Assert.Equal("file c", File.ReadAllText(drive + @"\dst\sub\deep\c.txt"));
 
             File.Delete(backup.SourceDir + @"\a.txt");
+            File.Delete(backup.SourceDir + @"\sub\deep\c.txt");
             backup.PerformBackup(true);
             Assert.False(File.Exists(drive + @"\dst\a.txt"));
+            Assert.False(File.Exists(drive + @"\dst\sub\deep\c.txt"));
+            Assert.True(File.Exists(drive + @"\dst\sub\deep\d.txt"));
             Assert.True(File.Exists(drive + @"\dst\sub\b.txt"));
             Assert.Single(Directory.GetFiles(drive + @"\deleted", "a.txt", SearchOption.AllDirectories));
+
+            // A folder deleted from the source twice replaces its copy in the deleted folder.
+            for (int run = 0; run < 2; run++)
+            {
+                Directory.Delete(backup.SourceDir + @"\sub\deep", true);
+                backup.PerformBackup(true);
+                Assert.False(Directory.Exists(drive + @"\dst\sub\deep"));
+                Assert.True(File.Exists(drive + @"\deleted\sub\deep\d.txt"));
+                Directory.CreateDirectory(backup.SourceDir + @"\sub\deep");
+                File.WriteAllText(backup.SourceDir + @"\sub\deep\d.txt", "file d");
+            }
+
+            // Keeping symbolic links, the folders still in the source stay in the mirror.
+            settings.IncludeJunctions = true;
+            backup.UpdateSettings(settings);
+            backup.PerformBackup(true);
+            backup.PerformBackup(true);
+            Assert.True(File.Exists(drive + @"\dst\sub\deep\d.txt"));
         }
 
         [Fact]
@@ -99,6 +125,7 @@ namespace Tests
             List<string> log = new List<string>();
             backup.logEvent += (s, e) => log.Add(e.Message);
             backup.progressEvent += (s, e) => { };
+            File.WriteAllText(backup.SourceDir + @"\empty.txt", "");
             Assert.True(backup.PerformBackup(true));
             Assert.Contains(log, line => line.Contains("Copy successfully finished"));
             Assert.DoesNotContain(log, line => line.Contains("verify"));
@@ -115,14 +142,27 @@ namespace Tests
             backup.PerformBackup(true);
             string first = Directory.GetDirectories(drive + @"\dst").Single();
             Thread.Sleep(1100);
-            backup.PerformBackup(true);
+            // A run whose caller completes it, as the history records it then.
+            backup.PerformBackup(false);
+            backup.CompleteBackup(backup.NextBackupTime);
             Assert.False(Directory.Exists(first));
-            Assert.Single(Directory.GetDirectories(drive + @"\dst"));
+            string second = Directory.GetDirectories(drive + @"\dst").Single();
 
+            File.Delete(backup.SourceDir + @"\a.txt");
             ScheduledBackup read = new ScheduledBackup(settings.SettingsDir + @"\" + backup.BackupID + ".zbi", false, settings);
             SavedBackup saved = Assert.Single(read.PastBackups);
             Assert.Equal("Full", saved.Type);
             Assert.Equal(backup.PastBackups[0].BackupName, saved.BackupName);
+            Assert.Contains(saved.FilesInBackup, f => f.EndsWith(@"\a.txt"));
+            Assert.True(saved.DeleteBackup(true));
+            Assert.False(Directory.Exists(second));
+
+            // After a reset the next backup is kept, whatever the limit.
+            File.WriteAllText(backup.SourceDir + @"\a.txt", "file a");
+            backup.ResetHistory();
+            backup.PerformBackup(true);
+            Assert.Single(backup.PastBackups);
+            Assert.Single(Directory.GetDirectories(drive + @"\dst"));
         }
 
         [Fact]
@@ -131,11 +171,19 @@ namespace Tests
             string drive = Fixture.NewDrive();
             ScheduledBackup backup = Fixture.Backup(Fixture.Settings(drive), drive, BackupType.Full, BackupType.Incremental, BackupType.Differential);
             backup.TypeInName = true;
+            backup.DifferentialBackupsToKeep = 1;
             backup.PerformBackup(true);
             backup.PerformBackup(true);
             backup.PerformBackup(true);
             Assert.Equal(new[] { "Full", "Incremental", "Differential" }, backup.PastBackups.ConvertAll(p => p.Type));
             Assert.True(File.Exists(drive + @"\dst\job-Full\sub\b.txt"));
+
+            // A deleted differential is no longer counted, so the next one is kept.
+            backup.DeleteSavedBackup(2, true);
+            backup.PerformBackup(true);
+            backup.PerformBackup(true);
+            backup.PerformBackup(true);
+            Assert.Contains("Differential", backup.PastBackups.ConvertAll(p => p.Type));
         }
     }
 }

@@ -19,6 +19,8 @@ namespace Tests
             writer.AddStringArrayVar("Array", new[] { "x", "y" }, "a comment");
             writer.AddStringVar("Empty", "");
             writer.WriteIniFile("Tests");
+            Assert.Contains("<Empty String>\n\n</>\n", File.ReadAllText(file));
+            Assert.Equal("", writer.VarList.GetVar("Empty").Get());
 
             INIReader reader = new INIReader(file);
             reader.ReadFile();
@@ -40,6 +42,7 @@ namespace Tests
             Assert.True(read.Running);
             Assert.Equal("42", read.CurrentBackupID);
             Assert.Equal(0, read.NumberOfBackups);
+            Assert.True(new Server_Status(status).Running);
         }
     }
 }

@@ -32,6 +32,7 @@ namespace Tests
                 MemoryStream data = new MemoryStream();
                 archive["sub/b.txt"].ExtractWithPassword(data, "secret");
                 Assert.Equal("file b in sub", System.Text.Encoding.ASCII.GetString(data.ToArray()));
+                Assert.Equal(archive["sub/b.txt"].Crc, archiver.GetCrcDest);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -39,6 +40,8 @@ namespace Tests
         {
             string drive = Fixture.NewDrive();
             Application_Settings settings = Fixture.Settings(drive);
+            settings.Proxy = "proxy.local:8080";
+            settings.AppHotKeys = new HotKeys(new List<string> { "Ctrl+B" });
             using (AppSettingsForm form = new AppSettingsForm(settings))
             {
                 Assert.Equal(drive + @"\settings", Find<TextBox>(form, "txtSettingsDir").Text);
@@ -50,7 +53,10 @@ namespace Tests
 
                 Find<CheckBox>(form, "cboxCheckUpdates").Checked = false;
                 Find<TextBox>(form, "txtSMTPServer").Text = "mail.example";
+                Find<TextBox>(form, "txtSMTPPort").Text = "";
                 Find<TextBox>(form, "txtSMTPPort").Text = "2525";
+                Assert.True(Find<CheckBox>(form, "cboxUseProxy").Checked);
+                Find<CheckBox>(form, "cboxUseProxy").Checked = false;
                 Find<CheckBox>(form, "cboxPreventSleep").Checked = false;
                 Click(form, "btnOK_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
@@ -62,6 +68,8 @@ namespace Tests
                 Assert.Equal(2525, read.SMTPPort);
                 Assert.False(read.PreventSleep);
                 Assert.Equal(drive + @"\settings", read.SettingsDir);
+                Assert.Equal("", read.Proxy);
+                Assert.Equal(new[] { "Ctrl+B" }, read.AppHotKeys.ToList());
             }
         }
 
@@ -108,6 +116,8 @@ namespace Tests
                 }
                 Find<ListBox>(form, "lstEmailRecipients").SelectedIndex = 0;
                 Click(form, "btnRemoveEmailRecipient_Click");
+                Find<ListBox>(form, "lstEmailRecipients").SelectedIndex = -1;
+                Click(form, "btnRemoveEmailRecipient_Click");
                 foreach (string user in new[] { "ann", "ben" })
                 {
                     Find<TextBox>(form, "txtRemoteUserName").Text = user;
@@ -146,8 +156,9 @@ namespace Tests
         {
             string drive = Fixture.NewDrive();
             string settingDir = drive + @"\settings";
-            Application_Settings settings = Fixture.Settings(drive);
+            // The first start, when the settings folder is not there yet.
             BackupHandler handler = new BackupHandler(false, settingDir, drive + @"\temp", false, "SelveVel");
+            Application_Settings settings = Fixture.Settings(drive);
             ScheduledBackup startUp = Fixture.Backup(settings, drive, BackupType.Full);
             startUp.Frequency = BackupFrequency.OnStartUp;
             ScheduledBackup timed = Fixture.Backup(settings, drive, BackupType.Full);
@@ -179,6 +190,21 @@ namespace Tests
             ScheduledBackup read = new ScheduledBackup(settingDir + @"\" + timed.BackupID + ".zbi", false, settings);
             Assert.Single(read.PastBackups);
             Assert.True(read.NextBackupTime > DateTime.Now);
+        }
+
+        [Fact]
+        public void DailyLogRollsOverInTheLogFolder()
+        {
+            string drive = Fixture.NewDrive();
+            Application_Settings settings = Fixture.Settings(drive);
+            settings.LogDir = drive + @"\logs";
+            Directory.CreateDirectory(settings.LogDir);
+            BackupProcessor processor = new BackupProcessor(settings, "SelveVel");
+            typeof(BackupProcessor).GetField("logDateTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(processor, DateTime.Now.AddDays(-1));
+            processor.RunScheduledBackups();
+            processor.Dispose();
+            Assert.Empty(Directory.GetFiles(settings.SettingsDir + @"\logs"));
+            Assert.Single(Directory.GetFiles(settings.LogDir));
         }
     }
 }

@@ -84,6 +84,14 @@ namespace Tests
                 b.Week = 1;
                 b.Days = new List<DayOfWeek> { DayOfWeek.Sunday };
             }));
+
+            // February 2027 ends on the Sunday that starts its last week, so its Monday is in March.
+            string drive = Fixture.NewDrive();
+            ScheduledBackup backup = Fixture.Backup(Fixture.Settings(drive), drive, BackupType.Full);
+            backup.Time = "00:00:00";
+            backup.Days = new List<DayOfWeek> { DayOfWeek.Monday };
+            Assert.Equal(new DateTime(2027, 3, 1), typeof(ScheduledBackup).GetMethod("GetNextMonthDay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(backup, new object[] { 2027, 2, 6 }));
         }
 
         [Fact]

@@ -84,7 +84,10 @@ namespace Tests
         [Fact]
         public void CyneVioServesTheSavedBackupsAndLogsUntilStopped()
         {
-            new ServiceController(Global_Vars.SERVICE).Start();
+            // Started as the service manager starts it, in the system folder.
+            File.Delete(ServiceController.LockFile(Global_Vars.SERVICE));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono-service", "-l:" + ServiceController.LockFile(Global_Vars.SERVICE)
+                + " -d:/ " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CyneVio.exe")) { UseShellExecute = false }).WaitForExit();
             WaitForPort(3000);
             BackupServiceClient client = new BackupServiceClient(System.Net.IPAddress.Loopback, 3000, Settings(), false);
             Assert.Equal(Directory.GetFiles(settingDir, "*.zbi").Length, client.GetCount());

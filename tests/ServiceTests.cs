@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -31,6 +32,15 @@ namespace Tests
             return port;
         }
 
+        /// <summary>Sends one message on a plain connection and reads the answer.</summary>
+        private static string Ask(NetworkStream stream, string message)
+        {
+            byte[] data = Encoding.UTF8.GetBytes(message);
+            stream.Write(data, 0, data.Length);
+            byte[] answer = new byte[4096];
+            return Encoding.UTF8.GetString(answer, 0, stream.Read(answer, 0, answer.Length));
+        }
+
         private sealed class Server : IDisposable
         {
             public readonly string Drive = Fixture.NewDrive();
@@ -42,7 +52,8 @@ namespace Tests
 
             public Server()
             {
-                Settings = Fixture.Settings(Drive);
+                // A settings folder whose name is not ASCII: its paths go over the connection.
+                Settings = new Application_Settings(Drive + @"\réglages" + Application_Settings.APPSETTINGSFILE, Drive + @"\réglages", Drive + @"\temp");
                 Fixture.SaveSelveVelBackupList(Settings);
                 Processor = new BackupProcessor(Settings, Settings.SettingsDir, false, "SelveVel");
                 Global_Vars.BACKUPPORT = FreePort();
@@ -102,6 +113,38 @@ namespace Tests
         }
 
         [Fact]
+        public void MessagesTheServerCannotUseEndOnlyTheirConnection()
+        {
+            string drive = Fixture.NewDrive();
+            Application_Settings settings = Fixture.Settings(drive);
+            BackupProcessor processor = new BackupProcessor(settings, "SelveVel");
+            int port = FreePort();
+            BackupServiceServer service = new BackupServiceServer(IPAddress.Loopback, port, processor);
+            service.writeMessageEvent += msg => { };
+            Thread.Sleep(1000);
+            try
+            {
+                using (TcpClient raw = new TcpClient("127.0.0.1", port))
+                {
+                    NetworkStream stream = raw.GetStream();
+                    stream.ReadTimeout = 5000;
+                    Assert.Equal("unknown operation type.", Ask(stream, "hello: there"));
+                    Assert.Equal("operation type is command. Unknown command.", Ask(stream, "command:"));
+                    Assert.Equal("Send backup to add.", Ask(stream, "command: add backup"));
+                    string file = Fixture.Backup(settings, drive, BackupType.Full).SaveSettings();
+                    Assert.Equal("Send ignoreEvent boolean.", Ask(stream, file));
+                    Assert.Equal("", Ask(stream, "maybe"));
+                }
+                Assert.Equal(0, new BackupServiceClient(IPAddress.Loopback, port, settings, false).GetCount());
+            }
+            finally
+            {
+                service.StopTimer();
+                service.Stop();
+            }
+        }
+
+        [Fact]
         public void BackupAddedThroughTheClientRunsInTheService()
         {
             using (Server server = new Server())
@@ -138,6 +181,23 @@ namespace Tests
                 Assert.True(backup.PerformBackup(true));
                 // The server logs its answer after sending it.
                 Fixture.WaitFor(() => { lock (serverLog) return serverLog.Exists(m => m.EndsWith("Server to client: True")); });
+                using (TcpClient raw = new TcpClient("127.0.0.1", Global_Vars.VSSPORT))
+                {
+                    NetworkStream stream = raw.GetStream();
+                    stream.ReadTimeout = 5000;
+                    Assert.Equal("unknown operation type.", Ask(stream, "hello: there"));
+                    Assert.Equal("operation type is command. Unknown command.", Ask(stream, "command:"));
+                }
+
+                // A drive that is not there: no snapshot, and the run ends.
+                ScheduledBackup missing = Fixture.Backup(settings, drive, BackupType.Full);
+                missing.SourceDir = Path.Combine(Path.GetTempPath(), "missing" + Guid.NewGuid().ToString("N"), "C:") + @"\src";
+                List<string> errors = new List<string>();
+                missing.errorEvent += (s, e) => errors.Add(e.ErrorMessage);
+                Assert.False(missing.PerformBackup(true));
+                Assert.Single(errors);
+                Assert.False(missing.Running);
+                Assert.Empty(missing.IgnoreDirs);
                 vss.Stop();
 
                 Assert.Equal("file b in sub", File.ReadAllText(drive + @"\dst\job\sub\b.txt"));

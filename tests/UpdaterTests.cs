@@ -108,16 +108,34 @@ namespace Tests
             File.WriteAllText(Path.Combine(appDir, "readme.txt"), "old");
             File.WriteAllText(Path.Combine(updateDir, "readme.txt"), "new");
             File.WriteAllText(Path.Combine(updateDir, "notes.txt"), "added");
+            Directory.CreateDirectory(Path.Combine(updateDir, "lang"));
+            File.WriteAllText(Path.Combine(updateDir, "lang", "de.txt"), "deutsch");
 
             Assert.Equal(2, RunUpdater("-a", appDir, "-u", updateDir));
             Assert.Equal("new", File.ReadAllText(Path.Combine(appDir, "readme.txt")));
             Assert.Equal("added", File.ReadAllText(Path.Combine(appDir, "notes.txt")));
+            Assert.Equal("deutsch", File.ReadAllText(Path.Combine(appDir, "lang", "de.txt")));
             Assert.False(Directory.Exists(updateDir));
             Assert.Contains("Update is Complete.", UpdateLog());
             WaitForSelveVel();
             Assert.Single(SelveVelProcesses());
             Assert.True(Running(Global_Vars.SERVICE));
             Assert.True(Running(Global_Vars.VSCSERVICE));
+        }
+
+        [Fact]
+        public void FailedCopyKeepsTheUpdateFolder()
+        {
+            string updateDir = Path.Combine(Fixture.NewDrive(), "update");
+            Directory.CreateDirectory(updateDir);
+            Directory.CreateDirectory(Path.Combine(updateDir, "lang"));
+            File.WriteAllText(Path.Combine(updateDir, "lang", "de.txt"), "deutsch");
+            File.WriteAllText(Path.Combine(appDir, "lang"), "a file where the update has a folder");
+
+            Assert.Equal(2, RunUpdater("-a", appDir, "-u", updateDir));
+            Assert.True(File.Exists(Path.Combine(updateDir, "lang", "de.txt")));
+            Assert.Contains("An error has occurred in moving files.", UpdateLog());
+            Assert.DoesNotContain("Update is Complete.", UpdateLog());
         }
 
         [Fact]

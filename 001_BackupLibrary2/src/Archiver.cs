@@ -19,8 +19,11 @@ namespace BackupLibrary2
         public event DataCompressionEventHandler dataCompressEvent;
 
         private ZipFile archive;        
-        private int crcDest      = 0;        
-        public int GetCrcDest => crcDest;
+        private ZipEntry lastEntry;
+        /// <summary>
+        /// The CRC of the last file added, known once Save has compressed it; 0 before.
+        /// </summary>
+        public int GetCrcDest => lastEntry == null ? 0 : lastEntry.Crc;
 
         
         private long prevBytesTransfered = 0;
@@ -215,10 +218,8 @@ namespace BackupLibrary2
 
                 // Adds only a reference to the entry. Read errors on the file itself can appear
                 // later, during Save, and not here.
-                ZipEntry entry = archive.AddFile(filename, folderStruct);
-                // The entry is only queued here, so this CRC may not be computed until the archive
-                // is saved.
-                crcDest = entry.Crc;
+                // The entry is only queued here; its CRC is computed when the archive is saved.
+                lastEntry = archive.AddFile(filename, folderStruct);
             }
             catch (Exception)
             {
@@ -266,11 +267,13 @@ namespace BackupLibrary2
         }        
 
         /// <summary>
-        /// Writes the whole archive and raises the progress events that drive UpdateCompress.
+        /// Writes the whole archive and raises the progress events that drive UpdateCompress, then
+        /// closes it.
         /// </summary>
         public void Save()
         {
             archive.Save();
+            archive.Dispose();
         }
     }
 }

@@ -112,10 +112,11 @@ namespace BackupLibrary2
         /// </summary>
         public Archiver2(string archiveName, string[] inCompressionOptions)
         {
-            archive = new Ionic.Zip.ZipOutputStream(archiveName);
             // SetOptions must run before the compression level is applied, because it is what
-            // fills cmpLevel and encryptAlg.
+            // fills cmpLevel and encryptAlg; it runs before the file is opened, so options it
+            // cannot read leave no open file behind.
             SetOptions(inCompressionOptions);
+            archive = new Ionic.Zip.ZipOutputStream(archiveName);
             archiveFileName = archiveName.Substring(archiveName.LastIndexOf("\\") + 1);
             archive.CompressionLevel = GetCompressionLevel(cmpLevel);
 
@@ -317,9 +318,9 @@ namespace BackupLibrary2
 
                         }
                     }
-                    // Drains the last pending write so the whole file is in the entry before the
-                    // next PutNextEntry or Finish.
-                    if (asyncResult!= null && abort == false)
+                    // Drains the last pending write, also after an abort, so the whole file is in
+                    // the entry before the next PutNextEntry or Finish.
+                    if (asyncResult!= null)
                     {
                         asyncResult.AsyncWaitHandle.WaitOne();
                         while(!asyncResult.IsCompleted)

@@ -87,9 +87,8 @@ namespace BackupLibrary2
             fileName = file.Substring(file.LastIndexOf("\\") + 1);
             DestName = fileName;
             basePath = file.Remove(file.LastIndexOf("\\"));
-            // A name without a dot gives LastIndexOf -1, so the extension becomes the whole
-            // lowercased path.
-            extension = file.Substring(file.LastIndexOf(".") + 1).ToLower();
+            // A name without a dot has no extension.
+            extension = fileName.Contains(".") ? fileName.Substring(fileName.LastIndexOf(".") + 1).ToLower() : "";
             drive = basePath.Remove(basePath.IndexOf(":"));
             absPath = drive + basePath.Substring(basePath.IndexOf(":") + 1);
 
@@ -138,6 +137,7 @@ namespace BackupLibrary2
 
             // sets file name
             fileName = data;
+            DestName = fileName;
 
             // Gets path from string by getting rid of front and back part
             data = strs[2];
@@ -204,8 +204,9 @@ namespace BackupLibrary2
             excluded = Convert.ToBoolean(data);
 
             // The saved arc field in slot 10 is skipped; the archive bit is read again from the
-            // file on disk, which must exist.
-            archive = GetArchiveBit();
+            // file on disk when it still exists.
+            if (File.Exists(orgFile))
+                archive = GetArchiveBit();
 
             // Gets file hash from string by getting rid of front and back part
             data = strs[11];
@@ -222,6 +223,14 @@ namespace BackupLibrary2
 
             // Sets last write time
             lastWrite = DateTime.ParseExact(data, "MM/dd/yyyy HH:mm:ss", null);
+
+            // Gets file size from string by getting rid of front and back part
+            data = strs[13];
+            data = data.Substring(data.IndexOf(":") + 1);
+            data = data.Remove(data.IndexOf("}"));
+
+            // Sets file size
+            fileSize = Convert.ToInt64(data);
 
             fileInfo = new System.IO.FileInfo(orgFile);
         }

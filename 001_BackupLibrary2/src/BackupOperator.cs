@@ -39,7 +39,7 @@ namespace BackupLibrary2
 		protected long backupSize = 0;
 		/// <summary>
 		/// This is static and so shared by every BackupOperator in the process. The progress
-		/// handlers read and write it on each update.
+		/// handlers read and write it on each update, and each backup starts it at 0.
 		/// </summary>
 		protected static long dataBackedUp;
 		/// <summary>
@@ -101,6 +101,8 @@ namespace BackupLibrary2
 		public bool PerformBackup( )
 		{
 			bool  result = true;
+			dataBackedUp = 0;
+			prevPercent = 0;
 			// The three-flag Copy constructor is used only when ProcessOptions received all 23
 			// options.
 			if(useOptionalSettings)
@@ -336,8 +338,8 @@ namespace BackupLibrary2
 			timeRemaining = (backupSize - dataBackedUp) / dataSpeed;
 			TimeSpan time = TimeSpan.FromSeconds(timeRemaining);
 
-			// prevPercent is static and is never reset in this class, so a second backup in the
-			// same process stays silent until it passes the percent the first one reached.
+			// prevPercent is static and is reset when a backup starts, so each backup reports its
+			// own progress from 0.
 			if(percent > prevPercent)
 			{	
 				timeString = time.Hours.ToString("00") + ":" +
@@ -528,16 +530,18 @@ namespace BackupLibrary2
 			}//END if(errorOccured == true)
 			
 			//move the info to the destination
-			if(archive != null && BackupInfoFolder != "")
+			if(archive != null)
 			{
 				//copy the info folder over to the archive
-				archive.AddFolder(BackupInfoFolder, tempDir);
+				if(BackupInfoFolder != "")
+					archive.AddFolder(BackupInfoFolder, tempDir);
 				// The info folder is added before Finish closes the archive. After Finish, nothing
 				// more can be added.
 				archive.Finish();
 				
 				//delete the info folder from its location in the destination directory
-				Directory.Delete(BackupInfoFolder, true);
+				if(BackupInfoFolder != "")
+					Directory.Delete(BackupInfoFolder, true);
 			}
 		}//END Finish()
 		

@@ -49,13 +49,13 @@ namespace BackupLibrary2
         private double[] rates = new double[RATESLENGTH];
         private int rateIndex = 0;
 
-        bool pause = false;
+        volatile bool pause = false;
         /// <summary>
         /// aborted reports a finished abort and is set only once a loop has seen abort. abort is
         /// the request itself.
         /// </summary>
         bool aborted = false;
-        bool abort = false;
+        volatile bool abort = false;
         
         private List<FileError> errorFiles;
         private string errorMessage;
@@ -224,9 +224,7 @@ namespace BackupLibrary2
                     dirs.Add(file[2]);
             }
 
-            // logEvent is called with no null check here, unlike WriteMessage, so it must have a
-            // subscriber before CopyFiles runs.
-            logEvent(this, new LogEventArgs("Creating folders for backup.", true, 2));
+            WriteMessage("Creating folders for backup.", true, 2);
             //Create all directories
             foreach (string dir in dirs)
             {
@@ -237,18 +235,18 @@ namespace BackupLibrary2
                     //Create directory and Subdirs
                     Alphaleonis.Win32.Filesystem.Directory.CreateDirectory(dir);
                     //write message
-                    logEvent(this, new LogEventArgs("Created directory: " + dir, true, 3));
+                    WriteMessage("Created directory: " + dir, true, 3);
                 }
             }
-            logEvent(this, new LogEventArgs("Created folders for backup.", true, 2));
+            WriteMessage("Created folders for backup.", true, 2);
             #endregion
 
 
 
             foreach (string[] file in fileList)
             {
-                // Busy-waits on a full core while paused. The flag is not volatile, so it relies
-                // on being re-read on each pass.
+                // Busy-waits on a full core while paused. The flag is volatile, so it is re-read
+                // on each pass.
                 while (pause) { /* Do nothing while the program pauses. */ }
                 if (abort)
                 {
@@ -356,15 +354,15 @@ namespace BackupLibrary2
                 hash1 = new byte[2];
                 runtimeHash = new byte[1];
                 // Up to 3 attempts. verifyTries ends at 3 when verification keeps failing and at 4
-                // when the target already exists. The non-short-circuit & evaluates both sides.
+                // when the target already existed before the first attempt. The non-short-circuit &
+                // evaluates both sides.
                 while (!CompareHashes(hash1, runtimeHash) & verifyTries < 3)
                 {
                     if (!abort)
                     {
-                        // An existing target stops the copy instead of overwriting it. Because the
-                        // copy creates the target, a failed first attempt also exits here as 4 on
-                        // the next pass, so only one attempt is actually made.
-                        if (Alphaleonis.Win32.Filesystem.File.Exists(destFile))
+                        // A target that exists before the first attempt stops the copy instead of
+                        // overwriting it. A retry overwrites the target its failed attempt wrote.
+                        if (verifyTries == 0 && Alphaleonis.Win32.Filesystem.File.Exists(destFile))
                         {
                             verifyTries = 4;
                         }
@@ -445,7 +443,7 @@ namespace BackupLibrary2
                 runtimeHash = new byte[1];
                 while (!CompareHashes(hash1, runtimeHash) & verifyTries < 3)
                 {
-                    if (Alphaleonis.Win32.Filesystem.File.Exists(destFile))
+                    if (verifyTries == 0 && Alphaleonis.Win32.Filesystem.File.Exists(destFile))
                     {
                         verifyTries = 4;
                     }
@@ -694,17 +692,17 @@ namespace BackupLibrary2
 
                     write = destination.BeginWrite(buf2, 0, (int)read, null, null);
                 }
-                // An empty source never enters the loop, so write stays null and hash1 keeps its
-                // earlier value.
+                // An empty source never enters the loop; its hash is still closed here, so it is
+                // the hash of no bytes.
+                if (verify && !abort)
+                {
+                    // read is 0 after the loop, so this only closes the hash over the blocks
+                    // already added.
+                    md5key.TransformFinalBlock(buf2, 0, (int)read);
+                    hash1 = md5key.Hash;
+                }
                 if (write != null)
                 {
-                    if (verify && !abort)
-                    {
-                        // read is 0 after the loop, so this only closes the hash over the blocks
-                        // already added.
-                        md5key.TransformFinalBlock(buf2, 0, (int)read);
-                        hash1 = md5key.Hash;
-                    }
                     write.AsyncWaitHandle.WaitOne();
                     destination.EndWrite(write);
                 }
@@ -772,13 +770,13 @@ namespace BackupLibrary2
 
                     write = destination.BeginWrite(buf2, 0, (int)read, null, null);
                 }
+                if (verify)
+                {
+                    md5key.TransformFinalBlock(buf2, 0, (int)read);
+                    hash1 = md5key.Hash;
+                }
                 if (write != null)
                 {
-                    if (verify)
-                    {
-                        md5key.TransformFinalBlock(buf2, 0, (int)read);
-                        hash1 = md5key.Hash;
-                    }
                     write.AsyncWaitHandle.WaitOne();
                     destination.EndWrite(write);
                 }
@@ -912,7 +910,12 @@ namespace BackupLibrary2
                 {
 
                     dir = @"\\?\" + directory;
-                    files.Add(dir);
+                    // Every level below is listed; a symbolic folder is listed but not walked, so
+                    // a link back up the tree does not loop.
+                    if (IsSymbolic(dir))
+                        files.Add(dir);
+                    else
+                        files.AddRange(GetDirs(dir, pattern));
                 }
             }
             catch (UnauthorizedAccessException)
@@ -942,6 +945,8 @@ namespace BackupLibrary2
                 string[] f = Alphaleonis.Win32.Filesystem.Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
                 files = new List<string>(f);
                 symbolicDirList = null;
+                // The folders are listed too, so a mirror with deletion keeps the ones still here.
+                dirList = GetDirs(dir, "*");
             }
             else
             {
@@ -1033,8 +1038,6 @@ namespace BackupLibrary2
 
 
             var key = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            // The stream is not disposed, so the file handle stays open until it is
-            // garbage-collected.
             var inputFile = Alphaleonis.Win32.Filesystem.File.OpenRead(fileToHash);
             long read;
 
@@ -1053,6 +1056,7 @@ namespace BackupLibrary2
                 }
             }
             key.TransformFinalBlock(buf1, 0, (int)read);
+            inputFile.Close();
 
             returnHash = key.Hash;
 
@@ -1084,6 +1088,7 @@ namespace BackupLibrary2
 
             }
             key.TransformFinalBlock(buf1, 0, (int)read);
+            inputFile.Close();
 
             returnHash = key.Hash;
 

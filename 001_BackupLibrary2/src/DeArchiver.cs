@@ -33,6 +33,10 @@ namespace BackupLibrary2
             {
                 return false;
             }
+            finally
+            {
+                archive.Dispose();
+            }
             return true;
         }
         #endregion

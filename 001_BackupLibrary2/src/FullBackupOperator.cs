@@ -78,7 +78,9 @@ namespace BackupLibrary2
         {
             foreach (BackupFile f in backupFiles)
             {
-                f.ClearArchiveBit();
+                // A file whose copy failed keeps its bit, so the next incremental run takes it.
+                if (fileErrors == null || !fileErrors.Exists(error => error.SourceFile == f.GetSrcFile() || error.SourceFile == f.GetVSCFIle()))
+                    f.ClearArchiveBit();
             }
 
             base.Finish(errorFile, backupInfoFolder);

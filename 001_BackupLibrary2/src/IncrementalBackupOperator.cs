@@ -65,14 +65,15 @@ namespace BackupLibrary2
         }
 
         /// <summary>
-        /// The archive bits are cleared before the base Finish runs, and for every file in
-        /// backupFiles whether its copy succeeded or not.
+        /// The archive bits are cleared before the base Finish runs, for the files of backupFiles
+        /// whose copy did not fail; a failed file keeps its bit, so the next run takes it again.
         /// </summary>
         public override void Finish(string errorFile, string backupInfoFolder)
         {
             foreach(BackupFile file in backupFiles)
             {
-                file.ClearArchiveBit();
+                if (fileErrors == null || !fileErrors.Exists(error => error.SourceFile == file.GetSrcFile() || error.SourceFile == file.GetVSCFIle()))
+                    file.ClearArchiveBit();
             }
 
             base.Finish(errorFile, backupInfoFolder);

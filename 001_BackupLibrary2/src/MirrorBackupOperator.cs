@@ -35,8 +35,6 @@ namespace BackupLibrary2
                 if (!compress) backupFile.SetDestDir(destination);
                 if (vss) backupFile.SetVss(vssSourceDir);
 
-                backupSize += backupFile.Info.Length;
-
                 backupFileSrcDir = backupFile.GetSrcDir();
                 backupFileSrcpath = backupFile.GetSrcFile();
                 backupFileExtension = backupFile.GetExtension();

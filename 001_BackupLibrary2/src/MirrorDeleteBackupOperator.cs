@@ -39,10 +39,6 @@ namespace BackupLibrary2
                 if (!compress) backupFile.SetDestDir(destination);
                 if (vss) backupFile.SetVss(vssSourceDir);
 
-                // The size is counted here for every input file and again in each branch below, so
-                // copied files, including ignored ones, are counted more than once.
-                backupSize += backupFile.Info.Length;
-
                 backupFileSrcDir = backupFile.GetSrcDir();
                 backupFileSrcpath = backupFile.GetSrcFile();
                 backupFileExtension = backupFile.GetExtension();
@@ -135,9 +131,9 @@ namespace BackupLibrary2
             
             // Builds a copy of the destination path with the first colon removed, so a drive path
             // such as "D:\Backup" becomes "D\Backup" and can sit as a subfolder under the deleted
-            // folder. IndexOf returns -1 when there is no colon, and Remove(-1) then throws.
+            // folder. A path with no colon, such as a network share, is kept whole.
             tmp = destination.Substring(destination.IndexOf(":") + 1);
-            string destinationDeletedTwo = destination.Remove(destination.IndexOf(":"));
+            string destinationDeletedTwo = destination.Remove(Math.Max(destination.IndexOf(":"), 0));
             destinationDeletedTwo += tmp;
 
             foreach (string str in dirList)
@@ -150,20 +146,24 @@ namespace BackupLibrary2
                 allDesinationDirs.Add(tmp);
             }
 
-            // Only the top level of the destination is checked here. Directories not matched to a
+            // Every level of the destination is checked here. Directories not matched to a
             // source directory or ignore entry are moved whole, and everything else has its
             // top-level files checked below.
-            string[] allDestinationDirectories = Alphaleonis.Win32.Filesystem.Directory.GetDirectories(destination);
+            string[] allDestinationDirectories = Alphaleonis.Win32.Filesystem.Directory.GetDirectories(destination, "*", SearchOption.AllDirectories);
 
             foreach (string path in allDestinationDirectories)
             {
+                // A folder below one that was moved already went with it.
+                if (!Directory.Exists(path)) continue;
                 if (!allDesinationDirs.Contains(path) && !ignoreDirs.Contains(path))
                 {
                     // Strips the destination prefix and the separator, so "D:\Backup\Old" becomes
-                    // "Old" and is moved to deletedFolder\Old.
+                    // "Old" and is moved to deletedFolder\Old. A folder of that name moved there by
+                    // an earlier run is replaced.
                     tmp = path.Substring(destination.Length + 1);
                     tmp = deletedFolder + "\\" + tmp;
-                    if (!Directory.Exists(deletedFolder)) Directory.CreateDirectory(deletedFolder);
+                    Directory.CreateDirectory(tmp.Remove(tmp.LastIndexOf("\\")));
+                    if (Directory.Exists(tmp)) Directory.Delete(tmp, true);
                     Directory.Move(path, tmp);
 
                     WriteMessage($"Moved {path} to {tmp}", true, 2);
@@ -204,7 +204,8 @@ namespace BackupLibrary2
                     tmp = allTheFilesInDir[i];
                     // Turns each destination path into a path relative to the destination, so it
                     // matches the relative source paths built below.
-                    tmp = tmp.Substring(destination.Length + 1);
+                    // Separators are made alike, since a listing can mix the two.
+                    tmp = tmp.Substring(destination.Length + 1).Replace('/', '\\');
                     destThreeList.Add(tmp);
                 }
             }
@@ -213,7 +214,7 @@ namespace BackupLibrary2
             for (int i = 0; i < allSourceFiles.Length; i++)
             {
                 tmp = allSourceFiles[i];
-                tmp = tmp.Substring(source.Length + 1);
+                tmp = tmp.Substring(source.Length + 1).Replace('/', '\\');
                 allSourceFiles[i] = tmp;
             }
             foreach (string h in allSourceFiles)
@@ -246,7 +247,9 @@ namespace BackupLibrary2
                     // target folder does not exist.
                     Directory.CreateDirectory(Path.GetDirectoryName(deletedFolder + "\\" + destinationDeletedTwo + "\\" + file));
                     // The file is moved under deletedFolder\destinationDeletedTwo, while the log
-                    // message above names deletedFolder\file.
+                    // message above names deletedFolder\file. A copy moved there by an earlier run
+                    // is replaced.
+                    File.Delete(deletedFolder + "\\" + destinationDeletedTwo + "\\" + file);
                     File.Move(destination + "\\" + file, deletedFolder + "\\" + destinationDeletedTwo + "\\" + file);
                 }
                 WriteMessage("Deleting files in destination not in source has been completed.", true, 0);

@@ -39,39 +39,45 @@ namespace INI
                 fileReader = new StreamReader(iniFile);
             else
                 fileReader = new StreamReader(givenStream);
-            // The first character of each line is read on its own and the rest comes from
-            // ReadLine, so a line's marker is already consumed when its text is checked.
-            int r = fileReader.Read();
-
-            // The loop stops once the stream is exhausted, so a final line with no newline after
-            // it is never examined.
-            while (!fileReader.EndOfStream)
+            try
             {
-                string inInt;
-                switch ((char)r)
+                // The first character of each line is read on its own and the rest comes from
+                // ReadLine, so a line's marker is already consumed when its text is checked.
+                int r = fileReader.Read();
+
+                // The loop stops once the stream is exhausted, so a final line with no newline after
+                // it is never examined.
+                while (!fileReader.EndOfStream)
                 {
-                    case '!':
-                        inInt = fileReader.ReadLine();
-                        // The prefix is matched after the '!' has been consumed; the captured name
-                        // keeps the trailing period the writer appends.
-                        if (inInt.StartsWith("This INIFile was created by "))
-                            progName = inInt.Substring("This INIFile was created by ".Length);
-                        break;
-                    case '<':
-                        inInt = fileReader.ReadLine();
-                        // Each literal must match the writer's exact casing; "</IniFIle>" is
-                        // spelled the way INIWriter writes it.
-                        if (((char)r).ToString() + inInt != "<IniFile>" && ((char)r).ToString() + inInt != "</IniFIle>" && ((char)r).ToString() + inInt != "</>")
-                        {
-                            ReadVar(inInt);
-                        }
+                    string inInt;
+                    switch ((char)r)
+                    {
+                        case '!':
+                            inInt = fileReader.ReadLine();
+                            // The prefix is matched after the '!' has been consumed; the captured name
+                            // keeps the trailing period the writer appends.
+                            if (inInt.StartsWith("This INIFile was created by "))
+                                progName = inInt.Substring("This INIFile was created by ".Length);
+                            break;
+                        case '<':
+                            inInt = fileReader.ReadLine();
+                            // Each literal must match the writer's exact casing; "</IniFIle>" is
+                            // spelled the way INIWriter writes it.
+                            if (((char)r).ToString() + inInt != "<IniFile>" && ((char)r).ToString() + inInt != "</IniFIle>" && ((char)r).ToString() + inInt != "</>")
+                            {
+                                ReadVar(inInt);
+                            }
 
-                        break;
+                            break;
+                    }
+
+                    r = fileReader.Read();
                 }
-
-                r = fileReader.Read();
             }
-            fileReader.Close();
+            finally
+            {
+                fileReader.Close();
+            }
         }
         private void ReadVar(string varHeader)
         {

@@ -64,27 +64,33 @@ namespace INI
             if (iniFile != "")
             {
                 StreamWriter iniWriter = new StreamWriter(iniFile);
-                iniWriter.WriteLine("!INIFile Created using INI.dll written by Jordan Sample");
-                // The reader recovers progName from this line by stripping the fixed prefix, so
-                // the prefix text must stay identical.
-                iniWriter.WriteLine("!This INIFile was created by " + progName + ".");
-                iniWriter.WriteLine("<IniFile>");
-                foreach (Variable i in varList)
+                try
                 {
-                    // Comments go out as '!' lines, which the reader skips unless they begin with
-                    // the program-name prefix.
-                    if (i.Comment != "")
-                        iniWriter.WriteLine("!" +i.Comment);
-                    iniWriter.WriteLine("<" + i.Name + " " + i.Type + ">");
-                    // An empty string still gets its own line so the reader, which always reads
-                    // one data line for strings, stays aligned; empty arrays and lists write
-                    // nothing between header and closer.
-                    if (i.OutputString() != "" || i.Type == VariableType.String)
-                        iniWriter.WriteLine(i.OutputString());
-                    iniWriter.WriteLine("</>");
+                    iniWriter.WriteLine("!INIFile Created using INI.dll written by Jordan Sample");
+                    // The reader recovers progName from this line by stripping the fixed prefix, so
+                    // the prefix text must stay identical.
+                    iniWriter.WriteLine("!This INIFile was created by " + progName + ".");
+                    iniWriter.WriteLine("<IniFile>");
+                    foreach (Variable i in varList)
+                    {
+                        // Comments go out as '!' lines, which the reader skips unless they begin with
+                        // the program-name prefix.
+                        if (i.Comment != "")
+                            iniWriter.WriteLine("!" +i.Comment);
+                        iniWriter.WriteLine("<" + i.Name + " " + i.Type + ">");
+                        // An empty string still gets its own line so the reader, which always reads
+                        // one data line for strings, stays aligned; empty arrays and lists write
+                        // nothing between header and closer.
+                        if (i.OutputString() != "" || i.Type == VariableType.String)
+                            iniWriter.WriteLine(i.OutputString());
+                        iniWriter.WriteLine("</>");
+                    }
+                    iniWriter.WriteLine("</IniFIle>");
                 }
-                iniWriter.WriteLine("</IniFIle>");
-                iniWriter.Close();
+                finally
+                {
+                    iniWriter.Close();
+                }
             }
         }
 
@@ -98,8 +104,8 @@ namespace INI
                 output += "<" + i.Name + " " + i.Type + ">\n";
                 output += i.OutputString();
                 // Guarantees the "</>" closer starts on its own line whether or not OutputString
-                // ended with a newline.
-                if (!output.EndsWith("\n"))
+                // ended with a newline; an empty string gets its own empty line, as in WriteIniFile.
+                if (!output.EndsWith("\n") || (i.Type == VariableType.String && i.OutputString() == ""))
                     output += "\n";
                 output += "</>\n";
             }

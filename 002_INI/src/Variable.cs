@@ -139,10 +139,6 @@ namespace INI
         }
         public override string OutputString()
         {
-            // An empty value is replaced by a newline, so after the first call data is "\n" and
-            // Add will no longer accept a value.
-            if (data == "")
-                data += "\n";
             return data;
         }
 

@@ -96,6 +96,7 @@ namespace NotificationTools
             // silently.
             if (nKey == null) return;
             String soundPath = (String)nKey.GetValue("");
+            nKey.Close();
             if (String.IsNullOrEmpty(soundPath)) return;
             System.Media.SoundPlayer sound = new System.Media.SoundPlayer(System.IO.Path.GetFullPath(soundPath));
             // Play is asynchronous, so the window opens while the sound is playing.

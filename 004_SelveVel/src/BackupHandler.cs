@@ -162,9 +162,10 @@ namespace SelveVel
                 }
                 else
                 {
-                    // When the folder is missing it is created here, but settings is not assigned
-                    // on this path, so the processor receives a null settings object.
+                    // When the folder is missing it is created here, and the settings are built in
+                    // it for a fresh processor.
                     System.IO.Directory.CreateDirectory(settingsDir);
+                    settings = new Application_Settings(settingsDir + "\\appSettings.ini", settingsDir, tempDir);
                     backProcess = new BackupProcessor(settings, ProgramName);
                 }
                
@@ -202,8 +203,8 @@ namespace SelveVel
         }
         #region IDisposable implementation
         /// <summary>
-        /// The finalizer and Dispose release only the local processor. The timer and service client
-        /// are not disposed here.
+        /// The finalizer releases only the local processor; Dispose also stops the timer. The
+        /// service client is not disposed here.
         /// </summary>
         ~BackupHandler()
         {
@@ -219,6 +220,7 @@ namespace SelveVel
         /// </summary>
         public void Dispose()
         {
+            StopTimer();
             if (backProcess != null)
             {
                 backProcess.Dispose();
@@ -532,13 +534,14 @@ namespace SelveVel
         {
             if (useService)
             {
-                // The handler is attached on every call, so repeated calls deliver repeated
-                // abortAllFinished notifications.
+                // The handler is attached once, however often this is called.
+                backClient.abortFinishEvent -= this.abortAllFinished;
                 backClient.abortFinishEvent += this.abortAllFinished;
                 backClient.AbortAllBackups();
             }
             else 
             {
+                backProcess.abortAllFinishEvent -= this.abortAllFinished;
                 backProcess.abortAllFinishEvent += this.abortAllFinished;
                 backProcess.AbortAllBackups();
             }

@@ -70,7 +70,7 @@ namespace SelveVelUpdater
                 startInfo.WorkingDirectory = Environment.CurrentDirectory;
                 startInfo.FileName = Application.ExecutablePath;
 
-                startInfo.Arguments = "-a " + QuoteArgument(appDir) + " -u " + QuoteArgument(updateDir);
+                startInfo.Arguments = "-a " + QuoteArgument(appDir) + " -u " + QuoteArgument(updateDir) + (containsC ? " -c" : "") + (containsS ? " -s" : "");
 
                 // The elevated verb.
 
@@ -116,15 +116,20 @@ namespace SelveVelUpdater
                         CloseProgram();
                         updateLog.WriteLine("Closed SelveVel");
                         tempFile = null;
+                        bool updated = false;
                         try
                         {
-                            foreach (String s in Directory.GetFiles(updateDir))
+                            // Files in subfolders go to the same subfolders of appDir.
+                            foreach (String s in Directory.GetFiles(updateDir, "*", SearchOption.AllDirectories))
                             {
                                 tempFile = new FileInfo(s);
-                                File.Copy(s, Path.Combine(appDir, tempFile.Name), true);
+                                string target = Path.Combine(appDir, s.Substring(updateDir.Length).TrimStart('\\', '/'));
+                                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                                File.Copy(s, target, true);
 
                             }
 
+                            updated = true;
                             updateLog.WriteLine("Completed updating the program. Deleting update dir.");
                         }
                         catch (Exception e)
@@ -132,15 +137,19 @@ namespace SelveVelUpdater
                             string movedName = tempFile != null ? tempFile.Name : "";
                             MessageBox.Show("An error has occurred during update. Message: " + e.Message + "The file being moved: " + movedName);
                             updateLog.WriteLine("An error has occurred in moving files.");
-                            updateLog.WriteAsync("the error message: " + e.Message);
+                            updateLog.WriteLine("the error message: " + e.Message);
                             updateLog.WriteLine("The file being moved: " + movedName);
                         }
-                        if (Directory.Exists(updateDir)) Directory.Delete(updateDir, true);
+                        // After a failed copy the update folder is kept, so the update can be run again.
+                        if (updated && Directory.Exists(updateDir)) Directory.Delete(updateDir, true);
 
                         OpenProgram(appDir);
                         
-                        MessageBox.Show("Update is complete.");
-                        updateLog.WriteLine("Update is Complete.");
+                        if (updated)
+                        {
+                            MessageBox.Show("Update is complete.");
+                            updateLog.WriteLine("Update is Complete.");
+                        }
                     }
                     else
                     {

@@ -28,11 +28,12 @@ namespace CyneVio
 		{
 			INIReader inFile;
 
-			// The relative path resolves against the process working directory; if the file is
-			// absent every field stays null and OnStart and OnStop will fail on them.
-			if (File.Exists(@".\KeyFolders.ini"))
+			// The file is read beside the service's executable, whatever the working directory;
+			// if it is absent every field stays null and OnStart and OnStop will fail on them.
+			string keyFolders = Path.GetDirectoryName(typeof(CyneVio).Assembly.Location) + @"\KeyFolders.ini";
+			if (File.Exists(keyFolders))
 			{
-				inFile = new INIReader(@".\KeyFolders.ini");
+				inFile = new INIReader(keyFolders);
 				inFile.ReadFile();
 				settingsDir = (String)inFile.GetVar("SettingDir");
 				tempDir = (String)inFile.GetVar("TempDir");
@@ -110,8 +111,12 @@ namespace CyneVio
 		/// </summary>
 		protected override void OnStop()
 		{
-			// Stop the server
-			server.Stop();
+			// Stop the server; without one, which happens when OnStart failed, the processor is
+			// disposed here.
+			if (server != null)
+				server.Stop();
+			else
+				backProcessor.Dispose();
 
 			// The application is exiting, send a message to the log.
 			backProcessor = null;

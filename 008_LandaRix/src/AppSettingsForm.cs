@@ -51,7 +51,8 @@ namespace LandaRix
             }
             else
             {
-                txtProxyAddress.Text = "";
+                // A proxy without a port is its address alone.
+                txtProxyAddress.Text = proxy;
                 txtProxyPort.Text = "";
             }
 
@@ -176,11 +177,14 @@ namespace LandaRix
 
         private void btnRemoveEmailRecipient_Click(object sender, EventArgs e)
         {
-            // SelectedIndex is -1 when nothing is selected, and RemoveAt(-1) throws. A selection
-            // is required.
+            // SelectedIndex is -1 when nothing is selected, and then nothing is removed. The
+            // selection is cleared first, while both lists still agree, because removing a selected
+            // item raises the selection handler, which copies the list box into settings.
             int sel = lstEmailRecipients.SelectedIndex;
-            lstEmailRecipients.Items.RemoveAt(sel);
+            if (sel < 0) return;
+            lstEmailRecipients.SelectedIndex = -1;
             settings.EmailRecipients.RemoveAt(sel);
+            lstEmailRecipients.Items.RemoveAt(sel);
             lstEmailRecipients.Refresh();
         }
 
@@ -200,11 +204,15 @@ namespace LandaRix
             {
                 txtProxyAddress.Enabled = true;
                 txtProxyPort.Enabled = true;
+                // Checked again: the proxy in the boxes is used again.
+                if (txtProxyAddress.Text != "") txtProxyPort_TextChanged(sender, e);
             }
             else
             {
                 txtProxyAddress.Enabled = false;
                 txtProxyPort.Enabled = false;
+                // No proxy is used while the box is unchecked.
+                settings.Proxy = "";
             }
         }
 
@@ -252,8 +260,8 @@ namespace LandaRix
         /// <summary>
         /// The "runas" verb asks Windows for elevation. This works because ProcessStartInfo uses
         /// the shell by default on .NET Framework. If the user declines, Start throws
-        /// Win32Exception. WaitForExit blocks this form until the tool closes, so the service
-        /// status is refreshed only after it has made its changes.
+        /// Win32Exception and nothing changes. WaitForExit blocks this form until the tool closes,
+        /// so the service status is refreshed only after it has made its changes.
         /// </summary>
         private void btnService_Click(object sender, EventArgs e)
         {
@@ -265,7 +273,14 @@ namespace LandaRix
                 Verb = "runas"
             };
             p.StartInfo = psi;
-            p.Start();
+            try
+            {
+                p.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return;
+            }
             p.WaitForExit();
             settings.UpdateServiceStatus();
         }
@@ -356,9 +371,10 @@ namespace LandaRix
 
         private void txtSMTPPort_TextChanged(object sender, EventArgs e)
         {
-            // int.Parse throws FormatException on empty or non-numeric text and OverflowException
-            // beyond the int range.
-            settings.SMTPPort = int.Parse(txtSMTPPort.Text);
+            // Empty or non-numeric text, as while the user types, leaves the port as it was.
+            int port;
+            if (int.TryParse(txtSMTPPort.Text, out port))
+                settings.SMTPPort = port;
         }
 
         private void txtSMTPUser_TextChanged(object sender, EventArgs e)

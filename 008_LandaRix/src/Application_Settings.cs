@@ -434,8 +434,8 @@ namespace LandaRix
 
         /// <summary>
         /// Writes every setting to the given path. The key names and value forms must stay in step
-        /// with the loading constructor, which expects every key written here. Hot keys are not
-        /// written, and neither are the two service flags.
+        /// with the loading constructor, which expects every key written here. Hot keys are written
+        /// (an empty list when none are set); the two service flags are not.
         /// </summary>
         public void SaveSettings(string file)
         {
@@ -444,6 +444,7 @@ namespace LandaRix
 
             //General
             settings.AddStringVar("Language", language);
+            settings.AddList("HotKeys", appHotKeys?.ToList() ?? new List<string>());
             settings.AddBoolVar("CheckUpdates", checkUpdates);
             settings.AddStringVar("PROXY", proxy);
             settings.AddBoolVar("RunTaskOnStart", runTaskOnStart);
@@ -525,6 +526,7 @@ namespace LandaRix
 
             //General
             settings.AddStringVar("Language", language);
+            settings.AddList("HotKeys", appHotKeys?.ToList() ?? new List<string>());
             settings.AddBoolVar("CheckUpdates", checkUpdates);
             settings.AddStringVar("PROXY", proxy);
             settings.AddBoolVar("RunTaskOnStart", runTaskOnStart);

@@ -64,7 +64,7 @@ namespace LandaRix
                 abortAll = false;
 
                 // Call Event
-                abortAllFinishEvent(this, new EventArgs());
+                abortAllFinishEvent?.Invoke(this, new EventArgs());
 
                 lock (thread)
                 {
@@ -83,22 +83,21 @@ namespace LandaRix
 
         private void HandleProgressEvent(Object sender, BackupProgressEventArgs e)
         {
-            // Raised without a null check, so it throws when no handler is subscribed; the same
-            // holds for the error and log events.
-            progressEvent(sender, e);
+            // Raised only when a handler is subscribed; the same holds for the error and log events.
+            progressEvent?.Invoke(sender, e);
         }
 
         private void HandleErrorEvent(Object sender, ErrorBackupEventArgs e)
         {
             // Errors are always written to the log file before the event is forwarded.
             WriteMessage(e.ErrorMessage, true, 1);
-            errorEvent(sender, e);
+            errorEvent?.Invoke(sender, e);
         }
 
         private void HandleLogEvent(Object sender, LogEventArgs e)
         {
             WriteMessage(e.Message, e.TimeStamp, e.Priority);
-            logEvent(sender, e);
+            logEvent?.Invoke(sender, e);
         }
 
         #region Properties
@@ -475,10 +474,9 @@ namespace LandaRix
                 }
             }
 
-            if (backupQueue.Count == 0 && numPaused == 0)
+            // A worker still alive keeps the queue; only a stopped one is replaced.
+            if (backupQueue.Count == 0 && numPaused == 0 && !thread.IsAlive)
             {
-                // Replaces the thread reference without checking the old one; if the old worker is
-                // still alive, two workers share the queue.
                 StartThread();
             }
         }
@@ -521,6 +519,9 @@ namespace LandaRix
         /// </summary>
         public void AbortAllBackups()
         {
+            bool anyRunning = false;
+            // Set before the aborts, so an abort that finishes at once still clears the queue.
+            abortAll = true;
             lock (backupList)  // Prevent the UI from aborting at the same time
             {
                 foreach (ScheduledBackup backup in backupList)
@@ -528,14 +529,16 @@ namespace LandaRix
                     if (backup.Running)
                     {
                         // Abort, Then erase whole queue
+                        anyRunning = true;
                         backup.abortFinishedEvent += new EventHandler(HandleAbortFinished);
                         backup.AbortBackup();
                     }
                 }
             }
-            // If no backup was running, no abort event is raised, so the flag stays set until a
-            // later abort finishes.
-            abortAll = true;
+            // If no backup was running, no abort event is raised, so the flag is cleared here and
+            // a later single abort does not clear the queue.
+            if (!anyRunning)
+                abortAll = false;
         }
 
 
@@ -552,9 +555,8 @@ namespace LandaRix
             if (logDateTime.Day != Time.Day && settings.LogDaily) // create new log
             {
                 logWriter.Close();
-                // The rolled-over log goes under SettingsDir\logs, while the constructors use
-                // LogDir.
-                logWriter = new StreamWriter(settings.SettingsDir + "\\logs\\" + "ZB" + "_" + Time.ToString("yyyy_MM_dd") + ".log", true);
+                // The rolled-over log goes under LogDir, as the constructors' does.
+                logWriter = new StreamWriter(settings.LogDir + "\\" + "ZB" + "_" + Time.ToString("yyyy_MM_dd") + ".log", true);
                 logDateTime = Time;
                 logWriter.AutoFlush = true;
             }

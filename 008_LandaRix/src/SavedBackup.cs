@@ -410,7 +410,7 @@ namespace LandaRix
             List<string> fileList;
 
             //Converts string to an memory stream that the INI Reader Can read
-            byte[] byteArray = Encoding.ASCII.GetBytes(backupSettings);
+            byte[] byteArray = Encoding.UTF8.GetBytes(backupSettings);
             MemoryStream stream = new MemoryStream(byteArray);
 
             INIReader iniReader = new INIReader(stream);
@@ -658,7 +658,7 @@ namespace LandaRix
                         // File.Delete does not throw when the file is missing, so repeating a
                         // delete still returns true.
                         File.Delete(zipFile);
-                        if (includeSettings) File.Delete(settingsFile);
+                        if (includeSettings && File.Exists(settingsFile)) File.Delete(settingsFile);
                     }
                     else
                     {
@@ -668,9 +668,9 @@ namespace LandaRix
                         {
                             Directory.Delete(DestinationDir, true);
                         }
-                        // Needs settingsFile to be a file path. A null path throws, and the method
-                        // then returns false.
-                        if (includeSettings) File.Delete(settingsFile);
+                        // Only a settings file that was written is deleted; a record loaded from
+                        // settings text holds that text, not a path.
+                        if (includeSettings && File.Exists(settingsFile)) File.Delete(settingsFile);
                     }
                 }
                 return true;

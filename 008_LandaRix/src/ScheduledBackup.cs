@@ -555,8 +555,13 @@ namespace LandaRix
                     catch (Exception eeek)
                     {
                         errorEvent(this, new ErrorBackupEventArgs(@"Scheduled Backup Create VSC", eeek.Message));
-                        // Returning here leaves running true and logWriter open, and the backup
-                        // info folder stays in ignoreDirs.
+                        // The run ends here: its log and server connection are closed and the info
+                        // folder is no longer ignored.
+                        logWriter.Close();
+                        logWriter = null;
+                        if (VSC != null) VSC.CloseConnection();
+                        ignoreDirs.Remove(backupInfoFolder);
+                        running = false;
                         return false;
                     }
                 }
@@ -632,8 +637,12 @@ namespace LandaRix
                     VSC = null;
                 }
 
-                logWriter.Close();
-                logWriter = null;
+                // A run left for the caller's CompleteBackup keeps its log open until then.
+                if (ignoreErrors || backup.BackupAborted)
+                {
+                    logWriter.Close();
+                    logWriter = null;
+                }
                 // Set by AbortBackup. A partial non-mirror result is removed: its folder when not
                 // archived, its single zip file when archived. Mirrors are kept, because their
                 // destination is the live copy.
@@ -653,7 +662,7 @@ namespace LandaRix
                 }
 
                 // An aborted run keeps backup and running set, and only signals
-                // abortFinishedEvent.
+                // abortFinishedEvent. A run left for the caller's CompleteBackup keeps backup.
                 if (backup.BackupAborted)
                 {
                     abortFinishedEvent(this, new EventArgs());
@@ -661,7 +670,7 @@ namespace LandaRix
                 }
                 else
                 {
-                    backup = null;
+                    if (ignoreErrors) backup = null;
                     running = false;
                     finishing = false;
                     return backupSuccess;
@@ -1137,14 +1146,12 @@ namespace LandaRix
                     break;
                 }
             }
-            DateTime theDate;
-            DateTime.TryParse(string.Format("{0}/{1}/{2}", year, month, tempDay++), out theDate);
-            // Loops until a day in days is reached, so days must not be empty. Once tempDay passes
-            // the month's end TryParse fails and theDate becomes DateTime.MinValue, which can
-            // still stop the loop on that date's weekday.
+            DateTime theDate = new DateTime(year, month, tempDay);
+            // Loops until a day in days is reached, so days must not be empty. The walk can go on
+            // into the next month.
             while(!days.Contains(theDate.DayOfWeek))
             {
-                DateTime.TryParse(string.Format("{0}/{1}/{2}", year, month, tempDay++), out theDate);
+                theDate = theDate.AddDays(1);
             }
             string newBackup = theDate.ToString("yyyy-MM-dd") + " " + time;
             theDate = DateTime.ParseExact(newBackup, "yyyy-MM-dd HH:mm:ss", null);
@@ -1501,7 +1508,7 @@ namespace LandaRix
 
         /// <summary>
         /// Mirror entries never have their files deleted, because those files are the live mirror.
-        /// Only the Full and Incremental counters are decremented.
+        /// The counter of the entry's type is decremented.
         /// </summary>
         public void DeleteSavedBackup(int index, bool delFiles)
         {
@@ -1516,6 +1523,7 @@ namespace LandaRix
             pastBackups.RemoveAt(index);
             if (temp == BackupType.Full) fullBackups--;
             if (temp == BackupType.Incremental) incrementalBackups--;
+            if (temp == BackupType.Differential) differentialBackups--;
             backupCount--;
             if (backupCount == 0)
                 backupTypeIndex = 0;
@@ -1540,18 +1548,18 @@ namespace LandaRix
         {
             if (!finishing)
             {
+                // Set first, so the backup thread sees it as soon as the copy stops.
+                aborted = true;
                 backup.Abort();
                 while (!backup.BackupAborted)
                 {
                     Backup.WaitNMilliSeconds(500);
                 }
-                aborted = true;
             }
         }
 
         /// <summary>
-        /// Deletes the files of every saved backup and restarts the rotation and chain. The
-        /// fullBackups, incrementalBackups and differentialBackups counters are not reset.
+        /// Deletes the files of every saved backup and restarts the rotation, chain and counters.
         /// </summary>
         public void ResetHistory()
         {
@@ -1564,6 +1572,9 @@ namespace LandaRix
             lastFullBackup = "";
             lastIncrementalBackup = "";
             totalBackupsDone = 0;
+            fullBackups = 0;
+            incrementalBackups = 0;
+            differentialBackups = 0;
             backupTypeIndex = 0;
             SaveSettings();
         }

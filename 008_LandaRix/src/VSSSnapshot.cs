@@ -66,7 +66,10 @@ namespace LandaRix
                 }
                 catch (Exception e)
                 {
-                    return e.Message;
+                    // The answer for a failure is "failed.", never the error text, so it cannot be
+                    // taken for a device.
+                    WriteMessage("VSSSnapshot failed: " + e.Message);
+                    return "failed.";
                 }
             }
 

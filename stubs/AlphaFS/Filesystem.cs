@@ -15,10 +15,12 @@ namespace Alphaleonis.Win32.Filesystem
 
         public static IO.DirectoryInfo CreateDirectory(string path) { return IO.Directory.CreateDirectory(Path.Plain(path)); }
 
-        public static string[] GetDirectories(string path)
+        public static string[] GetDirectories(string path) { return GetDirectories(path, "*", SearchOption.TopDirectoryOnly); }
+
+        public static string[] GetDirectories(string path, string searchPattern, SearchOption searchOption)
         {
             string dir = Path.Plain(path);
-            return IO.Directory.GetDirectories(dir).Select(d => Path.Joined(dir, d)).ToArray();
+            return IO.Directory.GetDirectories(dir, searchPattern, searchOption).Select(d => Path.Joined(dir, d)).ToArray();
         }
 
         public static string[] GetFiles(string path) { return GetFiles(path, "*", SearchOption.TopDirectoryOnly); }

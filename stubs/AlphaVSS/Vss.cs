@@ -1,7 +1,8 @@
 // Stand-in for AlphaVSS (Alphaleonis.Win32.Vss), the Windows Volume Shadow Copy service, which is
 // a Windows device service and not served here. Only the members VSSSnapshot calls are here. A
-// snapshot's device is the volume it was given, so a backup from it reads the live files;
-// QuerySnapshots and DeleteSnapshot act on the snapshots this stand-in made.
+// snapshot's device is the volume it was given, so a backup from it reads the live files; a volume
+// that is no folder here is refused, as the service refuses an unknown volume. QuerySnapshots and
+// DeleteSnapshot act on the snapshots this stand-in made.
 using System;
 using System.Collections.Generic;
 
@@ -88,6 +89,8 @@ namespace Alphaleonis.Win32.Vss
         {
             if (snapshotSetId == Guid.Empty)
                 throw new InvalidOperationException("No snapshot set has been started.");
+            if (!System.IO.Directory.Exists(volumeName))
+                throw new ArgumentException("The volume " + volumeName + " is not supported.");
             var snap = new VssSnapshotProperties
             {
                 SnapshotId = Guid.NewGuid(),

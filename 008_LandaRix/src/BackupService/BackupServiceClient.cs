@@ -1,6 +1,7 @@
 using BackupLibrary2;
 using INI;
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Net.Sockets;
@@ -43,8 +44,8 @@ namespace LandaRix.BackupService
             // This writes the string to the server and reads its answer
             NetworkStream clientStream = client.GetStream();
             ASCIIEncoding encoder = new ASCIIEncoding();
-            // Turn the string into an array on bytes using ASCII encoding
-            byte[] buffer = encoder.GetBytes(msg);
+            // Turn the string into an array on bytes using UTF-8 encoding
+            byte[] buffer = Encoding.UTF8.GetBytes(msg);
             // write the data in the buffer to the server
             clientStream.Write(buffer, 0, buffer.Length);
             clientStream.Flush();
@@ -56,7 +57,7 @@ namespace LandaRix.BackupService
             int bytesRead = clientStream.Read(bytes, 0, bytes.Length);
             // use the bytesRead to create a properly sized string containing
             // ONLY the data read in
-            response = Encoding.ASCII.GetString(bytes, 0, bytesRead);
+            response = Encoding.UTF8.GetString(bytes, 0, bytesRead);
             WriteMessage("From Server: " + response);
             SendToServer("ready.", encoder, clientStream);
             WriteMessage("to server: ready.");
@@ -77,7 +78,7 @@ namespace LandaRix.BackupService
         {
 
 
-            byte[] buffer = encoder.GetBytes(msg);
+            byte[] buffer = Encoding.UTF8.GetBytes(msg);
 
             // write the data in the buffer to the server
             clientStream.Write(buffer, 0, buffer.Length);
@@ -90,9 +91,16 @@ namespace LandaRix.BackupService
         {
 
             byte[] bytes = new byte[4096];
+            MemoryStream data = new MemoryStream();
             clientStream.ReadTimeout = 5000;
-            int bytesRead = clientStream.Read(bytes, 0, bytes.Length);
-            return Encoding.ASCII.GetString(bytes, 0, bytesRead);
+            // Reads on while more of the answer has arrived, so an answer longer than the buffer
+            // is read whole.
+            do
+            {
+                int bytesRead = clientStream.Read(bytes, 0, bytes.Length);
+                data.Write(bytes, 0, bytesRead);
+            } while (clientStream.DataAvailable);
+            return Encoding.UTF8.GetString(data.ToArray());
       }
 
       public int GetCount()

@@ -3,6 +3,7 @@ using BackupLibrary2;
 using System.Net;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Net.Sockets;
@@ -131,7 +132,18 @@ namespace LandaRix.BackupService
 					connectedClients++;
 					WriteMessage("Client connected");
 
-					HandleClientComm(client);
+					try
+					{
+						HandleClientComm(client);
+					}
+					catch (Exception e)
+					{
+						// A message the server cannot act on ends that client's connection, not
+						// the server.
+						WriteMessage("Client connection ended. " + e.Message);
+						client.Close();
+						connectedClients--;
+					}
 
 				}//end while loop
 
@@ -148,12 +160,15 @@ namespace LandaRix.BackupService
 		private string GetResponse(NetworkStream clientStream)
 		{
 			byte[] bytes = new byte[4096];
-			// read all the data in the client stream into the bytes array
-			// assign the number of bytes read to bytesRead
-			int bytesRead = clientStream.Read(bytes, 0, bytes.Length);
-			// use the bytesRead to create a properly sized string containing
-			// ONLY the data read in
-			return Encoding.ASCII.GetString(bytes, 0, bytesRead);
+			MemoryStream data = new MemoryStream();
+			// read the data in the client stream, on while more of the message has arrived, so
+			// a message longer than the buffer is read whole
+			do
+			{
+				int bytesRead = clientStream.Read(bytes, 0, bytes.Length);
+				data.Write(bytes, 0, bytesRead);
+			} while (clientStream.DataAvailable);
+			return Encoding.UTF8.GetString(data.ToArray());
 
 		}
 		private void WriteMessage(String msg)
@@ -171,8 +186,8 @@ namespace LandaRix.BackupService
 		private void SendToClient(string msg, ASCIIEncoding encoder, NetworkStream clientStream)
 		{
 
-			// Turn the string into an array on bytes using ASCII encoding
-			byte[] buffer = encoder.GetBytes(msg);
+			// Turn the string into an array on bytes using UTF-8 encoding
+			byte[] buffer = Encoding.UTF8.GetBytes(msg);
 			// write the data in the buffer to the client
 			clientStream.Write(buffer, 0, buffer.Length);
 			clientStream.Flush();
@@ -210,16 +225,15 @@ namespace LandaRix.BackupService
 				if (bytesRead == 0)
 				{
 					//the client has disconnected from the server
-					connectedClients--;
 					WriteMessage("Server: Client has closed connection.");
 					break;
 				}
 
 				//message has successfully been received
 				ASCIIEncoding encoder = new ASCIIEncoding();
-				response = encoder.GetString(buffer, 0, bytesRead);
-				operationType = response.Remove(response.IndexOf(":") + 1);
-				message = response.Substring(response.IndexOf(":") + 2);
+				response = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+				operationType = response.Substring(0, response.IndexOf(":") + 1);
+				message = response.Substring(Math.Min(response.IndexOf(":") + 2, response.Length));
 
 				WriteMessage("Client: " + response);
 
@@ -423,8 +437,6 @@ namespace LandaRix.BackupService
 					default:
 
 
-						bytesRead = clientStream.Read(buffer, 0, 4096);
-						response = encoder.GetString(buffer, 0, bytesRead);
 						WriteMessage("Server to Client: unknown operation type.");
 						SendToClient("unknown operation type.", encoder, clientStream);
 						break;

@@ -55,6 +55,7 @@ namespace LandaRix.BackupService
       this.NumberOfBackups = oldStatus.NumberOfBackups;
       this.ThreadAborted = oldStatus.ThreadAborted;
       this.CurrentBackupID = string.Copy(oldStatus.CurrentBackupID);
+      this.running = oldStatus.running;
       errorMessages = new List<string>(oldStatus.errorMessages);
       logMessages = new List<string>(oldStatus.logMessages);
       backupProgress = new List<string>(oldStatus.backupProgress);

@@ -110,6 +110,8 @@ namespace LandaRix.VSS
             WriteMessage("to server: " + drive);
             myMessage = GetResponse(clientStream);
             WriteMessage("From Server: " + myMessage);
+            if (myMessage == "failed.")
+                throw new InvalidOperationException("The shadow copy of " + drive + " could not be made.");
 
             snapShotDevice = myMessage;
             snapshotMade = true;

@@ -110,8 +110,8 @@ namespace LandaRix.VSS
                 //message has succesfully been received.
                 ASCIIEncoding encoder = new ASCIIEncoding();
                 message = encoder.GetString(buffer, 0, bytesRead);
-                operationType = message.Remove(message.IndexOf(":")+1); // operation type should be command or message. command should also be followed by instruction.
-                command = message.Substring(message.IndexOf(":") + 2);
+                operationType = message.Substring(0, message.IndexOf(":")+1); // operation type should be command or message. command should also be followed by instruction.
+                command = message.Substring(Math.Min(message.IndexOf(":") + 2, message.Length));
 
                 //process command
                 WriteMessage("Client: " + message);
@@ -134,7 +134,8 @@ namespace LandaRix.VSS
                                 WriteMessage("Server has create snapshot object.");
                                 string snapShotDevice = snapShot.CreateSnapshot(drive);
                                 WriteMessage("Server has snapshot id: " + snapShotDevice + "of drive:" + drive);
-                                snapShotList.Add(snapShot);
+                                // A snapshot that failed is not kept.
+                                if (snapShot.SnapShotDevice != null) snapShotList.Add(snapShot);
                                 WriteMessage("Server created snapshot.");
                                 
                                 SendToClient(snapShotDevice, encoder, clientStream);
@@ -172,9 +173,6 @@ namespace LandaRix.VSS
                         break;
 
                     default:
-                        bytesRead = clientStream.Read(buffer, 0, 4096);
-                        message = encoder.GetString(buffer, 0, bytesRead);
-                        
                         WriteMessage("Server to Client: unknown operation type.");
                         SendToClient("unknown operation type.", encoder, clientStream);
 
