@@ -171,6 +171,14 @@ namespace BackupLibrary2
 			return false;
 		}
 		
+		/// <summary>
+		/// Whether the copy of the file failed: an error names it, read from the source or the shadow copy.
+		/// </summary>
+		protected bool CopyFailed(BackupFile file)
+		{
+			return fileErrors != null && fileErrors.Exists(error => error.SourceFile == file.GetSrcFile() || error.SourceFile == file.GetVSCFIle());
+		}
+		
 		protected void errorUpdate(object sender, ErrorBackupEventArgs e)
 		{
 			// This throws a NullReferenceException if no handler has subscribed to errorEvent. The

@@ -79,7 +79,7 @@ namespace BackupLibrary2
             foreach (BackupFile f in backupFiles)
             {
                 // A file whose copy failed keeps its bit, so the next incremental run takes it.
-                if (fileErrors == null || !fileErrors.Exists(error => error.SourceFile == f.GetSrcFile() || error.SourceFile == f.GetVSCFIle()))
+                if (!CopyFailed(f))
                     f.ClearArchiveBit();
             }
 

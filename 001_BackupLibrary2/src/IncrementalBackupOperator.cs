@@ -72,7 +72,7 @@ namespace BackupLibrary2
         {
             foreach(BackupFile file in backupFiles)
             {
-                if (fileErrors == null || !fileErrors.Exists(error => error.SourceFile == file.GetSrcFile() || error.SourceFile == file.GetVSCFIle()))
+                if (!CopyFailed(file))
                     file.ClearArchiveBit();
             }
 
